@@ -11,6 +11,7 @@ public class DBManager : MonoBehaviour
     public static string coins;
     public static string inv;
     bool updated = false;
+    [SerializeField] public string backendUrl = "http://game-backend.example/mafia/php/";
 
     public void Start() {
         inv = null;
@@ -37,7 +38,7 @@ public class DBManager : MonoBehaviour
         form.AddField(type.ToLower(), type);
         form.AddField("session", PlayerPrefs.GetString("session"));
         form.AddField("password", PlayerPrefs.GetString("password"));
-		using (UnityWebRequest www = UnityWebRequest.Post("http://game-backend.example/mafia/php/recieve.php", form))
+		using (UnityWebRequest www = UnityWebRequest.Post(backendUrl + "recieve.php", form))
 		{
 			yield return www.SendWebRequest();
 			if (www.result != UnityWebRequest.Result.Success)
@@ -103,7 +104,7 @@ public class DBManager : MonoBehaviour
         form.AddField("session", PlayerPrefs.GetString("session"));
         form.AddField("password", PlayerPrefs.GetString("password"));
 
-		using (UnityWebRequest www = UnityWebRequest.Post("http://game-backend.example/mafia/php/send.php", form)) 
+		using (UnityWebRequest www = UnityWebRequest.Post(backendUrl + "send.php", form)) 
 		{
 			yield return www.SendWebRequest();
 			if(www.result != UnityWebRequest.Result.Success)

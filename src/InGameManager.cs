@@ -583,7 +583,7 @@ public class InGameManager : NetworkBehaviour
 
         if (wizard.isDead)
         {
-            StartCoroutine(StartMorning());
+            StartCoroutine(StartVengeful());
         }
         else
         {
@@ -599,7 +599,7 @@ public class InGameManager : NetworkBehaviour
                 yield return new WaitForSeconds(1);
             }
 
-            StartCoroutine(StartMorning());
+            StartCoroutine(StartVengeful());
         }
     }
 

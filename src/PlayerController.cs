@@ -138,7 +138,7 @@ public class PlayerController : NetworkBehaviour
 
         CmdSetGamePlayer(NetworkClient.connection.identity.gameObject.GetComponent<NetworkGamePlayer>());
         CmdSetGameManager(GameObject.Find("Manager").GetComponent<InGameManager>());
-        NetworkmyPlayer = GetComponent<PlayerController>();
+        myPlayer = GetComponent<PlayerController>();
     }
 
     void Start()
@@ -355,7 +355,7 @@ public class PlayerController : NetworkBehaviour
         infoRole.text = playerRole.ToString();
 
         TimeSpan timeSpan = TimeSpan.FromSeconds(gameManager.roundTimer);
-        if (gameManager.currentTurn == InGameManager.Turn.Day || gameManager.currentTurn == InGameManager.Turn.None)
+        if (gameManager.currentTurn == InGameManager.Turn.Assembly || gameManager.currentTurn == InGameManager.Turn.None)
         {
             timerInfo.text = "Day";
             timer.text = "Assembly - " + string.Format("{0:00}:{1:00}", (int)timeSpan.TotalMinutes, timeSpan.Seconds);
@@ -370,7 +370,7 @@ public class PlayerController : NetworkBehaviour
 
         if (!hasVoted)
         {
-            if (gameManager.currentTurn == InGameManager.Turn.Day)
+            if (gameManager.currentTurn == InGameManager.Turn.Assembly)
             {
                 LockCursor(false);
                 gameManager.votePanel.SetActive(true);

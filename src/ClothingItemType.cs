@@ -1,0 +1,10 @@
+public enum ClothingItemType
+{
+    Shirt,
+    Pants,
+    Shoes,
+    Hat,
+    Faceware,
+    Face,
+    Backbling
+}
