@@ -43,9 +43,7 @@ namespace UnityEngine
         /// <summary>A data asset built in code, loaded as Unity loads one: no null lists, then Awake and OnEnable.</summary>
         public static T LoadAsset<T>(T asset) where T : ScriptableObject
         {
-            foreach (FieldInfo f in Serialized.Fields(asset.GetType()))
-                if (f.GetValue(asset) == null && (f.FieldType.IsArray || f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)))
-                    f.SetValue(asset, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
+            Serialized.FillLists(asset);
             Send(asset, "Awake");
             Send(asset, "OnEnable");
             return asset;
@@ -218,10 +216,10 @@ namespace UnityEngine
             if (o is GameObject go)
             {
                 foreach (Transform child in go.transform) DestroyNow(child.gameObject);
-                foreach (Component c in go.components.ToList()) DestroyNow(c);
+                foreach (Component c in go.components.ToList()) if (!(c is Transform)) DestroyNow(c);
                 go.transform.parent?.children.Remove(go.transform);
                 live.Remove(go);
-                go.destroyed = true;
+                go.destroyed = go.transform.destroyed = true;
             }
             else if (o is Component c)
             {

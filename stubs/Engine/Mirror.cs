@@ -212,10 +212,17 @@ namespace Mirror
             while (events.TryDequeue(out Action handle)) handle();
         }
 
-        public virtual void OnApplicationQuit()
+        /// <summary>The network stops with its manager.</summary>
+        public virtual void OnDestroy()
         {
+            if (singleton != this) return;
             listener?.Stop();
             client?.Close();
+            NetworkServer.active = NetworkClient.active = NetworkClient.isConnected = false;
+            NetworkServer.connections.Clear();
+            NetworkServer.spawned.Clear();
+            NetworkServer.localConnection = null;
+            NetworkClient.connection = null;
         }
 
         public void StartHost()

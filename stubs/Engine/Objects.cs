@@ -183,6 +183,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             var c = (Component)Activator.CreateInstance(type, true);
+            Serialized.FillLists(c);
             Attach(c);
             if (!isAsset && !Host.loading && activeInHierarchy) Host.WakeOne(c);
             return c;
@@ -340,6 +341,14 @@ namespace UnityEngine
             return t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType || typeof(Object).IsAssignableFrom(t) || t.IsDefined(typeof(SerializableAttribute));
         }
 
+        /// <summary>Unity's serializer never leaves a serialized list or array null.</summary>
+        internal static void FillLists(Object obj)
+        {
+            foreach (FieldInfo f in Fields(obj.GetType()))
+                if (f.GetValue(obj) == null && (f.FieldType.IsArray || f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)))
+                    f.SetValue(obj, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
+        }
+
         internal static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)
         {
             var go = new GameObject(source.name) { layer = source.layer, tag = source.tag, activeSelfValue = source.activeSelfValue };
@@ -371,6 +380,7 @@ namespace UnityEngine
         {
             if (from is GameObject) return;
             foreach (FieldInfo f in Fields(from.GetType())) f.SetValue(to, Copy(f.GetValue(from), map));
+            FillLists(to);
         }
 
         static object Copy(object value, Dictionary<Object, Object> map)
