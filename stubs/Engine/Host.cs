@@ -61,7 +61,6 @@ namespace UnityEngine
             QuitRequested = false;
             frame = fixedSteps = 0;
             SceneManager.activeScene = default;
-            AfterUpdate = null;
             Time.time = 0;
         }
 
