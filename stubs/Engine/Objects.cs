@@ -44,9 +44,9 @@ namespace UnityEngine
             GameObject clone = Serialized.CloneTree(source, map);
             clone.name = source.name + "(Clone)";
             if (parent != null) clone.transform.SetParent(parent, false);
+            foreach (var pair in map) Serialized.CopyFields(pair.Key, pair.Value, map);
             if (position.HasValue) clone.transform.position = position.Value;
             if (rotation.HasValue) clone.transform.rotation = rotation.Value;
-            foreach (var pair in map) Serialized.CopyFields(pair.Key, pair.Value, map);
             Host.Wake(clone);
             return (T)map[original];
         }
