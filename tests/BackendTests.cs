@@ -96,8 +96,8 @@ public class BackendTests : GameTest
     {
         SignIn();
         OpenLocker();
-        Assert.Equal(("Hoodie", "None", "Empty"), (Text("Canvas/LockerPanel/Slots/ShirtSlot/Text"),
-            Text("Canvas/LockerPanel/Slots/FacewareSlot/Text"), Get<Image>("Canvas/LockerPanel/Slots/FacewareSlot/Sprite").sprite.name));
+        Assert.Equal(("Hoodie", "None", "Empty"), (Text("Canvas/LockerPanel/Slots/ShirtSlot"),
+            Text("Canvas/LockerPanel/Slots/FacewareSlot"), Get<Image>("Canvas/LockerPanel/Slots/FacewareSlot/Sprite").sprite.name));
         Click("Canvas/LockerPanel/Tabs/Shirt");
         Assert.False(Shown("Canvas/LockerPanel/Slots"));
         Assert.False(Shown("Canvas/LockerPanel/ShirtPanel/Content/Tile(Clone)[1]"));
@@ -108,26 +108,17 @@ public class BackendTests : GameTest
         RunUntilSaved("\\\"faceID\\\":14,");
         Assert.Equal("Smile", Get<SkinnedMeshRenderer>("Canvas/LockerPanel/LockerCharacter/Face").material.mainTexture.name);
         Click("Canvas/LockerPanel/Tabs/Hat");
-        Assert.True(Shown("Canvas/LockerPanel/HatPanel/Content/Tile(Clone)[1]"));
+        Host.Frame();
+        Assert.Equal(new[] { "Cap", "Beanie" }, new[] { 0, 1 }.Select(i => Text($"Canvas/LockerPanel/HatPanel/Content/Tile(Clone)[{i}]")));
+        Assert.Equal("Beanie", Get<Image>("Canvas/LockerPanel/HatPanel/Content/Tile(Clone)[1]/Sprite").sprite.name);
         Click("Canvas/LockerPanel/HatPanel/Clear");
         RunUntilSaved("\\\"hatID\\\":-1,");
         Click("Canvas/LockerPanel/Tabs/Back");
         Host.Frame();
-        Assert.Equal(("Plain Tee", "Plain Tee", "Smile", "None", "Empty"), (Text("Canvas/LockerPanel/Slots/ShirtSlot/Text"),
-            Get<Image>("Canvas/LockerPanel/Slots/ShirtSlot/SpriteDropShadow").sprite.name, Text("Canvas/LockerPanel/Slots/FaceSlot/Text"),
-            Text("Canvas/LockerPanel/Slots/HatSlot/Text"), Get<Image>("Canvas/LockerPanel/Slots/HatSlot/Sprite").sprite.name));
+        Assert.Equal(("Plain Tee", "Plain Tee", "Smile", "None", "Empty"), (Text("Canvas/LockerPanel/Slots/ShirtSlot"),
+            Get<Image>("Canvas/LockerPanel/Slots/ShirtSlot/SpriteDropShadow").sprite.name, Text("Canvas/LockerPanel/Slots/FaceSlot"),
+            Text("Canvas/LockerPanel/Slots/HatSlot"), Get<Image>("Canvas/LockerPanel/Slots/HatSlot/Sprite").sprite.name));
         Assert.Equal(new[] { "Boots(Clone)", "Plain Tee(Clone)", "Shorts(Clone)" }, Worn());
-    }
-
-    [Fact(Skip = "src/InventoryLoader.cs:120,244: GetComponentInChildren<TextMeshProUGUI>() finds no label under a hidden panel and throws")]
-    public void J8_TilesShowTheirItemNames()
-    {
-        SignIn();
-        OpenLocker();
-        Click("Canvas/LockerPanel/Tabs/Hat");
-        Host.Frame();
-        Assert.Equal(new[] { "Cap", "Beanie" }, new[] { 0, 1 }.Select(i => Text($"Canvas/LockerPanel/HatPanel/Content/Tile(Clone)[{i}]/Text")));
-        Assert.Equal("Beanie", Get<Image>("Canvas/LockerPanel/HatPanel/Content/Tile(Clone)[1]/Sprite").sprite?.name);
         Assert.DoesNotContain("NullReferenceException", Log.ToString());
     }
 }

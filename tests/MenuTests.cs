@@ -171,7 +171,7 @@ public class MenuTests : GameTest
     static string[] Clothes(GameObject character) => character.transform.Cast<Transform>()
         .Select(t => t.name.Replace("(Clone)", "")).Where(n => n != "Root" && n != "Mesh" && n != "Face").OrderBy(n => n).ToArray();
 
-    [Fact(Skip = "src/ClothingCutsceneAssigner.cs:36 backblingID defaults to 0, so role -1 puts on item 0 (Sneakers); mend: = -1")]
+    [Fact]
     public void J24_CutsceneCharacterDressesByRoleAndTogglesHatAndFaceware()
     {
         StartMenu();
