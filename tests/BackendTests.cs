@@ -46,7 +46,7 @@ public class BackendTests : GameTest
     public void J6_ProfileShowsTheAccount()
     {
         SignIn();
-        RunUntil(() => DBManager.inv != null && DBManager.coins != null, "the account");
+        RunUntil(() => new[] { DBManager.username, DBManager.email, DBManager.level, DBManager.exp, DBManager.coins, DBManager.inv }.All(v => v != null), "the account");
         Click("Canvas/MainMenu/Profile");
         RunUntil(() => Text("Canvas/ProfilePanel/Coins") == "250 $", "the profile");
         Assert.Equal(new[] { "Ann", "ann@example.com", "3", "120" },
