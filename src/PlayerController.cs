@@ -589,7 +589,7 @@ public class PlayerController : NetworkBehaviour
             GameObject instanceReveal = Instantiate(wizardWatchCutscene, new Vector3(10000.0f, 10000.0f, 10000.0f), Quaternion.identity);
             instanceReveal.GetComponent<RevealScenes>().myPlayer = this;
             instanceReveal.GetComponent<WizardRevealScene>().myPlayer = this;
-            instanceReveal.GetComponent<WizardRevealScene>().role = playerRole;
+            instanceReveal.GetComponent<WizardRevealScene>().role = role;
             instanceUsernameText.text = displayName;
             instanceRoleText.text = role.ToString();
             if (role == PlayerRole.Mafia)

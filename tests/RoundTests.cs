@@ -128,7 +128,7 @@ public class RoundTests : GameTest
         Assert.Equal(kicked.DisplayName, Text("HUD/WizardRevealText(Clone)/Username"));
         Assert.Equal("Mafia", Text("HUD/WizardRevealText(Clone)/Role"));
         Host.Run(0.1f);
-        Assert.True(Shown("WizardWatch(Clone)/Player/Plain Tee(Clone)") && Shown("WizardWatch(Clone)/RolePlayer"));
+        Assert.True(Shown("WizardWatch(Clone)/Player/Plain Tee(Clone)") && Shown("WizardWatch(Clone)/RolePlayer/Suit Jacket(Clone)"));
     }
 
     [Fact]
