@@ -199,13 +199,17 @@ namespace UnityEngine
         {
             if (!c.enabledCalled) return;
             c.enabledCalled = false;
-            if (c is MonoBehaviour m) m.StopAllCoroutines();
             Send(c, "OnDisable");
         }
 
+        /// <summary>A deactivated object's behaviours are disabled and their coroutines end, as in Unity.</summary>
         internal static void Sleep(GameObject go)
         {
-            foreach (Component c in go.components.ToList()) Disable(c);
+            foreach (Component c in go.components.ToList())
+            {
+                Disable(c);
+                if (c is MonoBehaviour m) m.StopAllCoroutines();
+            }
             foreach (Transform child in go.transform) Sleep(child.gameObject);
         }
 
