@@ -99,8 +99,8 @@ public class MenuTests : GameTest
             if (frame % 30 == 1 && dots.Count < 5) dots.Add(Text("Canvas/LoadingText"));
             Assert.InRange(music.volume, volume, 0.5f);
             volume = music.volume;
-            sway = Mathf.Max(sway, Vector3.Distance(cam.localPosition, camStart));
-            tilt = Mathf.Max(tilt, 1 - Mathf.Abs(cam.localRotation.w));
+            sway = System.Math.Max(sway, Vector3.Distance(cam.localPosition, camStart));
+            tilt = System.Math.Max(tilt, 1 - Mathf.Abs(cam.localRotation.w));
             Assert.InRange(first.position.x, last.x, end.x);
             Assert.Equal((20f, 40f), (first.position.y, first.position.z));
             last = first.position;

@@ -71,7 +71,7 @@ public class RoundTests : GameTest
     {
         StartTen();
         Assert.Equal(new[] { 4, 3, 1, 1, 1 }, new[] { PlayerRole.Villager, PlayerRole.Mafia, PlayerRole.Doctor, PlayerRole.Wizard, PlayerRole.Vengeful }.Select(r => Of(r).Length));
-        Assert.Equal(Of(PlayerRole.Mafia).OrderBy(p => p.netId), game.mafia.OrderBy(p => p.netId));
+        Assert.Equal(Of(PlayerRole.Mafia).OrderBy(p => p.netIdentity.netId), game.mafia.OrderBy(p => p.netIdentity.netId));
         Assert.Equal(PlayerRole.Doctor, game.doctor.playerRole);
         Assert.Equal(PlayerRole.Wizard, game.wizard.playerRole);
         Assert.Equal(PlayerRole.Vengeful, game.vengeful.playerRole);
@@ -86,7 +86,7 @@ public class RoundTests : GameTest
         // ten figures in the players' outfits (a mafia player also gets one in the mafia set)
         Transform lineup = Screen.Find("RoleReveal(Clone)/Lineup").transform;
         Assert.Equal(10, lineup.Cast<Transform>().Count(c => c.Find("Plain Tee(Clone)") && c.Find("Jeans(Clone)")));
-        Assert.Equal(host.playerRole == PlayerRole.Mafia ? 11 : 10, lineup.childCount);
+        Assert.Equal(host.playerRole == PlayerRole.Mafia ? 11 : 10, lineup.Cast<Transform>().Count());
         Assert.False(GameObject.Find("Ambient").GetComponent<Light>().enabled);
         Assert.False(GameObject.Find("SunLight").GetComponent<Light>().enabled);
         Assert.False(host.cam.gameObject.activeSelf);

@@ -267,7 +267,6 @@ namespace UnityEngine
     }
 
     public class YieldInstruction { }
-    public class CustomYieldInstruction : YieldInstruction { }
 
     public sealed class WaitForSeconds : YieldInstruction
     {
@@ -353,7 +352,6 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; } = Host.FrameTime;
         public static float unscaledDeltaTime { get; internal set; } = Host.FrameTime;
         public static float fixedDeltaTime => Host.FixedTime;
-        public static int frameCount => Host.frame;
     }
 
     public enum KeyCode
@@ -394,7 +392,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message?.ToString() ?? "Null");
-        public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
         public static void LogException(Exception e) => Console.WriteLine("Error: " + e);
     }
@@ -413,8 +410,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random random = new System.Random();
-        public static void InitState(int seed) => random = new System.Random(seed);
+        static readonly System.Random random = new System.Random();
         public static int Range(int min, int max) => max <= min ? min : random.Next(min, max);
         public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
     }

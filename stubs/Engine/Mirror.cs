@@ -43,7 +43,6 @@ namespace Mirror
         public NetworkConnectionToClient connectionToClient { get; internal set; }
         internal bool spawned;
         public bool isServer => spawned && NetworkServer.active;
-        public bool isClient => spawned && NetworkClient.active;
         public bool hasAuthority => spawned && connectionToClient != null && connectionToClient == NetworkServer.localConnection;
 
         internal IEnumerable<NetworkBehaviour> Behaviours => gameObject.GetComponentsInTree<NetworkBehaviour>();
@@ -62,14 +61,11 @@ namespace Mirror
     {
         internal Dictionary<FieldInfo, object> seen;
         public NetworkIdentity netIdentity => GetComponent<NetworkIdentity>();
-        public uint netId => netIdentity.netId;
         public bool isServer => netIdentity != null && netIdentity.isServer;
-        public bool isClient => netIdentity != null && netIdentity.isClient;
         public bool hasAuthority => netIdentity != null && netIdentity.hasAuthority;
         public NetworkConnectionToClient connectionToClient => netIdentity.connectionToClient;
 
         public virtual void OnStartServer() { }
-        public virtual void OnStopServer() { }
         public virtual void OnStartClient() { }
         public virtual void OnStopClient() { }
         public virtual void OnStartAuthority() { }

@@ -128,7 +128,6 @@ namespace UnityEngine
         {
             foreach (Coroutine co in coroutines.Where(c => c.methodName == methodName).ToList()) co.Stop();
         }
-        public void StopCoroutine(Coroutine routine) => routine?.Stop();
         public void StopAllCoroutines()
         {
             foreach (Coroutine co in coroutines.ToList()) co.Stop();
@@ -145,7 +144,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfValue = true, keptOnLoad, isAsset;
         public int layer;
-        public string tag = "Untagged";
         public Transform transform { get; }
 
         public GameObject() : this("New Game Object") { }
@@ -194,7 +192,6 @@ namespace UnityEngine
             foreach (Component c in components) if (c is T t && !c.destroyed) return t;
             return default;
         }
-        public Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
 
         /// <summary>Searches this object and its active children, depth first.</summary>
         public T GetComponentInChildren<T>()
@@ -246,8 +243,6 @@ namespace UnityEngine
             set => SetParent(value, true);
         }
         public Transform root => parentValue == null ? this : parentValue.root;
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
         public void SetParent(Transform newParent) => SetParent(newParent, true);
@@ -296,10 +291,8 @@ namespace UnityEngine
             get => parentValue == null ? localRotation : parentValue.rotation * localRotation;
             set => localRotation = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -351,7 +344,7 @@ namespace UnityEngine
 
         internal static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(source.name) { layer = source.layer, tag = source.tag, activeSelfValue = source.activeSelfValue };
+            var go = new GameObject(source.name) { layer = source.layer, activeSelfValue = source.activeSelfValue };
             go.transform.localPosition = source.transform.localPosition;
             go.transform.localRotation = source.transform.localRotation;
             go.transform.localScale = source.transform.localScale;

@@ -41,7 +41,7 @@ namespace UnityEngine
     {
         public float mass = 1;
         public Vector3 velocity;
-        public bool isKinematic, useGravity = true;
+        public bool isKinematic;
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
@@ -107,7 +107,7 @@ namespace UnityEngine
             foreach (Rigidbody rb in Host.live.Where(go => go.activeInHierarchy).SelectMany(go => go.components.OfType<Rigidbody>()).ToList())
             {
                 if (rb.isKinematic || rb.destroyed) continue;
-                if (rb.useGravity) rb.velocity += gravity * dt;
+                rb.velocity += gravity * dt;
                 Transform t = rb.transform;
                 var own = new HashSet<Collider>(t.gameObject.GetComponentsInTree<Collider>());
                 float bottom = own.Where(c => c.enabled).Select(c => c.bounds.min.y).DefaultIfEmpty(t.position.y).Min();
