@@ -81,6 +81,7 @@ public class LobbyTests : GameTest
             Assert.False(Screen.Click("Canvas/PlayPanel/JoinPanel/CodePanel/Join"));
             RunUntil(() => join.interactable, "the join to succeed");
             Assert.True(NetworkClient.isConnected);
+            Assert.Equal(("Waiting for players (0/10)", "Chilling in the Main Menu"), (Presence.State, Presence.Details));
             Assert.False(Shown("Canvas/PlayPanel/LandingPage"));
         }
         finally { listener.Stop(); }
