@@ -215,6 +215,7 @@ namespace Mirror
             listener?.Stop();
             client?.Close();
             NetworkServer.active = NetworkClient.active = NetworkClient.isConnected = false;
+            foreach (NetworkConnectionToClient conn in NetworkServer.connections.Values) conn.socket?.Close();
             NetworkServer.connections.Clear();
             NetworkServer.spawned.Clear();
             NetworkServer.localConnection = null;

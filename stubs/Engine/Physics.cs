@@ -131,15 +131,4 @@ namespace UnityEngine
             }
         }
     }
-
-    public static class TreeSearch
-    {
-        /// <summary>The components of a type on an object and everything below it.</summary>
-        public static List<T> GetComponentsInTree<T>(this GameObject go)
-        {
-            var list = go.components.OfType<T>().ToList();
-            foreach (Transform child in go.transform) list.AddRange(child.gameObject.GetComponentsInTree<T>());
-            return list;
-        }
-    }
 }
