@@ -175,13 +175,13 @@ public class InGameManager : NetworkBehaviour
     {        
         for (int i = 0; i < 6; i++)
         {
-            int randIndex1 = 0;
-            while (randIndex1 == 0)
+            int randIndex1 = -1;
+            while (randIndex1 == -1)
             {
                 randIndex1 = Random.Range(0, villgers.Count);
                 if (selected.Contains(villgers[randIndex1]))
                 {
-                    randIndex1 = 0;
+                    randIndex1 = -1;
                 }
             }
             if (!selected.Contains(villgers[randIndex1]))
@@ -193,14 +193,14 @@ public class InGameManager : NetworkBehaviour
 
         for (int i = 0; i < 3; i++)
         {
-            int randIndex1 = 0;
-            while (randIndex1 == 0)
+            int randIndex1 = -1;
+            while (randIndex1 == -1)
             {
                 randIndex1 = Random.Range(0, selected.Count);
 
                 if (mafia.Contains(selected[randIndex1]))
                 {
-                    randIndex1 = 0;
+                    randIndex1 = -1;
                 }
             }
             if (!mafia.Contains(selected[randIndex1]))
@@ -535,6 +535,8 @@ public class InGameManager : NetworkBehaviour
 
         if (doctor.isDead)
         {
+            foreach (PlayerController player in players)
+                if (player.isChoosen) player.RpcKill();
             StartCoroutine(StartWizard());
         }
         else
@@ -610,7 +612,7 @@ public class InGameManager : NetworkBehaviour
             player.hasVoted = false;
         }
 
-        if (!vengeful.isDead)
+        if (!vengeful.isDead || vengenceServed)
         {
             StartCoroutine(StartMorning());
         }

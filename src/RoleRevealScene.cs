@@ -93,11 +93,11 @@ public class RoleRevealScene : MonoBehaviour
         InGameManager manager = FindObjectOfType<InGameManager>();
         GameObject myChar = Instantiate(prefab, new Vector3(parentObj.position.x + x_Space * (currentInd % playerCount), parentObj.position.y, parentObj.position.z + y_Space * (currentInd % playerCount)), Quaternion.identity, parentObj);
         myChar.GetComponent<ClothingCutsceneAssigner>().role = -1;
+        myChar.GetComponent<ClothingCutsceneAssigner>().ManualInstantiateClothing();
         for (int i = 0; i < myPlayer.GetComponent<AssignIngameClothing>().database.mafiaClothing.Length; i++)
         {
             myChar.GetComponent<ClothingCutsceneAssigner>().AssignClothing(myPlayer.GetComponent<AssignIngameClothing>().database.mafiaClothing[i].id);
         }
-        myChar.GetComponent<ClothingCutsceneAssigner>().ManualInstantiateClothing();
         // Moves the next figure to slot 1 so it does not land on this one.
         currentInd = 1;
     }

@@ -38,11 +38,19 @@ public abstract class GameTest : IDisposable
 
     public void Dispose()
     {
+        Restart();
+        Console.SetOut(console);
+        try { Directory.Delete(DataDir, true); } catch (IOException) { }
+    }
+
+    /// <summary>Quits, closes what the test opened and takes a new port, as before a second run of the program.</summary>
+    protected void Restart()
+    {
         Host.Quit();
         Host.Reset();
         foreach (IDisposable d in disposables) d.Dispose();
-        Console.SetOut(console);
-        try { Directory.Delete(DataDir, true); } catch (IOException) { }
+        disposables.Clear();
+        NetworkManager.port = FreePort();
     }
 
     protected T Keep<T>(T disposable) where T : IDisposable { disposables.Add(disposable); return disposable; }

@@ -22,6 +22,7 @@ public class RoundTests : GameTest
         RunUntil(() => room.RoomPlayers.Count == 10, "ten in the lobby");
         Click("Canvas/Lobby/Start");
         RunUntil(() => Host.AllLive<PlayerController>().Count == 10, "ten players");
+        Host.Frame(); // the host's own player joins the round first; the clients' commands come later
         game = GameObject.Find("Manager").GetComponent<InGameManager>();
         foreach (PlayerController p in Host.AllLive<PlayerController>().Where(p => !p.hasAuthority))
         {
@@ -31,6 +32,19 @@ public class RoundTests : GameTest
         }
         RunUntil(() => game.doctor != null, "the roles");
         host = Host.AllLive<PlayerController>().Single(p => p.hasAuthority);
+        Assert.Same(host, game.players[0]);
+    }
+
+    /// <summary>Deals afresh until the host, the first player, is dealt the role.</summary>
+    void StartTenWithHost(PlayerRole role)
+    {
+        for (int deal = 1; ; deal++)
+        {
+            StartTen();
+            if (host.playerRole == role) return;
+            Assert.True(deal < 50, "the first player was never dealt " + role);
+            Restart();
+        }
     }
 
     PlayerController[] Of(PlayerRole role) => game.players.Where(p => p.playerRole == role).ToArray();
@@ -69,7 +83,7 @@ public class RoundTests : GameTest
     [Fact]
     public void J15_RolesAreDealtAndLShowsTheRoleReveal()
     {
-        StartTen();
+        StartTenWithHost(PlayerRole.Mafia);
         Assert.Equal(new[] { 4, 3, 1, 1, 1 }, new[] { PlayerRole.Villager, PlayerRole.Mafia, PlayerRole.Doctor, PlayerRole.Wizard, PlayerRole.Vengeful }.Select(r => Of(r).Length));
         Assert.Equal(Of(PlayerRole.Mafia).OrderBy(p => p.netIdentity.netId), game.mafia.OrderBy(p => p.netIdentity.netId));
         Assert.Equal(PlayerRole.Doctor, game.doctor.playerRole);
@@ -79,14 +93,15 @@ public class RoundTests : GameTest
 
         Key(KeyCode.L);
         var role = Get<TextMeshProUGUI>("HUD/RoleRevealText(Clone)/Role");
-        Assert.Equal(host.playerRole.ToString(), role.text);
-        Color32 colour = new Color32[] { new Color32(152, 235, 96, 255), Color.red, new Color32(138, 202, 231, 255), new Color32(162, 70, 227, 255), new Color32(9, 79, 28, 255) }[(int)host.playerRole];
+        Assert.Equal("Mafia", role.text);
+        Color32 colour = Color.red;
         Assert.Equal(colour, (Color32)role.color);
         Host.Frame();
-        // ten figures in the players' outfits (a mafia player also gets one in the mafia set)
-        Transform lineup = Screen.Find("RoleReveal(Clone)/Lineup").transform;
-        Assert.Equal(10, lineup.Cast<Transform>().Count(c => c.Find("Plain Tee(Clone)") && c.Find("Jeans(Clone)")));
-        Assert.Equal(host.playerRole == PlayerRole.Mafia ? 11 : 10, lineup.Cast<Transform>().Count());
+        // the mafia player's own figure in the mafia set, then ten in the players' outfits
+        Transform[] lineup = Screen.Find("RoleReveal(Clone)/Lineup").transform.Cast<Transform>().ToArray();
+        Assert.True(lineup[0].Find("Suit Jacket(Clone)") && lineup[0].Find("Suit Pants(Clone)") && lineup[0].Find("Fedora(Clone)"));
+        Assert.Equal(10, lineup.Count(c => c.Find("Plain Tee(Clone)") && c.Find("Jeans(Clone)")));
+        Assert.Equal(11, lineup.Length);
         Assert.False(GameObject.Find("Ambient").GetComponent<Light>().enabled);
         Assert.False(GameObject.Find("SunLight").GetComponent<Light>().enabled);
         Assert.False(host.cam.gameObject.activeSelf);
@@ -132,7 +147,7 @@ public class RoundTests : GameTest
     }
 
     [Fact]
-    public void J16_RulesKickNeedsHalfTheVotesHealSavesDeadDoctorAndWizardAreSkipped()
+    public void J16_RulesKickNeedsHalfTheVotesHealSavesDeadDoctorAndWizardAreSkippedTheChoiceStillDies()
     {
         StartTen();
         PlayerController[] mafia = Of(PlayerRole.Mafia);
@@ -160,7 +175,9 @@ public class RoundTests : GameTest
         Next(Assembly);
         Assert.True(game.doctor.isDead);
         Next(Mafia);
+        foreach (PlayerController m in mafia) m.CmdOnKill(spared);
         Next(Assembly);
+        Assert.True(spared.isDead);
     }
 
     [Fact]
@@ -185,7 +202,7 @@ public class RoundTests : GameTest
     }
 
     [Fact]
-    public void Issue7_TheVengefulTurnFollowsTheWizardsOnceTheVengefulIsDead()
+    public void Issue7_TheVengefulTurnFollowsTheWizardsOnceTheVengefulIsDeadAndOnlyOnce()
     {
         StartTen();
         Next(Mafia);
@@ -201,6 +218,10 @@ public class RoundTests : GameTest
         PlayerController target = Of(PlayerRole.Mafia).First(p => p != host);
         game.vengeful.CmdOnTake(target);
         Assert.True(target.isDead);
+        Next(Assembly);
+        Next(Mafia);
+        Next(Doctor);
+        Next(Wizard);
         Next(Assembly);
     }
 }
