@@ -23,12 +23,17 @@ public class BackendTests : GameTest
         StartMenu("http://127.0.0.1:" + port + "/mafia/php/");
     }
 
-    /// <summary>Opens the locker once the inventory has arrived and waits until the saved outfit is worn.</summary>
+    /// <summary>Runs two frames: a request sent before them has its answer, and a request its answer sends has one too.</summary>
+    static void TwoFrames() { Host.Frame(); Host.Frame(); }
+
+    /// <summary>Opens the locker with the inventory that arrived in the first frames; the saved outfit is worn.</summary>
     void OpenLocker()
     {
-        RunUntil(() => DBManager.inv != null, "the inventory");
+        Host.Frame();
+        Assert.NotNull(DBManager.inv);
         Click("Canvas/MainMenu/Locker");
-        RunUntil(() => Shown("Canvas/LockerPanel/LockerCharacter/Hoodie(Clone)"), "the saved outfit");
+        Host.Run(0.05f);
+        Assert.True(Shown("Canvas/LockerPanel/LockerCharacter/Hoodie(Clone)"));
     }
 
     static string[] Worn() => Screen.Find("Canvas/LockerPanel/LockerCharacter").transform.Cast<Transform>()
@@ -36,21 +41,23 @@ public class BackendTests : GameTest
 
     string Saved() => File.ReadAllText(accounts);
 
-    void RunUntilSaved(string field)
+    /// <summary>The save is answered in the next frame, and the inventory it reads again in the one after.</summary>
+    void Saves(string field)
     {
-        RunUntil(() => Saved().Contains(field) && DBManager.inv != null && DBManager.inv.Contains(field.Replace("\\", "")), "the saved " + field);
-        Host.Frame();
+        TwoFrames();
+        Assert.Contains(field, Saved());
+        Assert.Contains(field.Replace("\\", ""), DBManager.inv);
     }
 
     [Fact]
     public void J6_ProfileShowsTheAccount()
     {
         SignIn();
-        RunUntil(() => new[] { DBManager.username, DBManager.email, DBManager.level, DBManager.exp, DBManager.coins, DBManager.inv }.All(v => v != null), "the account");
+        Host.Frame();
         Click("Canvas/MainMenu/Profile");
-        RunUntil(() => Text("Canvas/ProfilePanel/Coins") == "250 $", "the profile");
-        Assert.Equal(new[] { "Ann", "ann@example.com", "3", "120" },
-            new[] { "Name", "Email", "Level", "Xp" }.Select(f => Text("Canvas/ProfilePanel/" + f)));
+        Host.Frame();
+        Assert.Equal(new[] { "Ann", "ann@example.com", "3", "120", "250 $" },
+            new[] { "Name", "Email", "Level", "Xp", "Coins" }.Select(f => Text("Canvas/ProfilePanel/" + f)));
         Assert.Equal((9, 6, 1, 4, -1, 16), (Data.myLocker.shirtID, Data.myLocker.pantsID, Data.myLocker.shoeID,
             Data.myLocker.hatID, Data.myLocker.facewareID, Data.myLocker.faceID));
     }
@@ -59,11 +66,12 @@ public class BackendTests : GameTest
     public void J6_WrongPasswordOrSessionLogsTheErrorAndShowsNothing()
     {
         SignIn("wrong");
-        RunUntil(() => Log.ToString().Contains("Error: Not Logged In. Error: password invalid"), "the password error");
+        Host.Frame();
+        Assert.Contains("Error: Not Logged In. Error: password invalid", Log.ToString());
         PlayerPrefs.SetString("session", "nobody");
         SceneManager.LoadScene("MainMenu");
-        Host.Frame();
-        RunUntil(() => Log.ToString().Split("Error: Not Logged In. Error: session invalid").Length == 7, "six session errors");
+        TwoFrames();
+        Assert.Equal(7, Log.ToString().Split("Error: Not Logged In. Error: session invalid").Length);
         Click("Canvas/MainMenu/Profile");
         Host.Frame();
         Assert.All(new[] { "Name", "Email", "Level", "Xp" }, f => Assert.True(string.IsNullOrEmpty(Text("Canvas/ProfilePanel/" + f))));
@@ -78,7 +86,7 @@ public class BackendTests : GameTest
         Click("Canvas/LockerPanel/Arrows/ShirtPrev");
         Host.Frame();
         Assert.Equal("Wizard Robe", Text("Canvas/LockerPanel/Arrows/ShirtName"));
-        RunUntilSaved("\\\"shirtID\\\":18");
+        Saves("\\\"shirtID\\\":18");
         Assert.Equal(18, Data.myLocker.shirtID);
         Click("Canvas/LockerPanel/Arrows/HatPrev");
         Host.Frame();
@@ -86,7 +94,7 @@ public class BackendTests : GameTest
         Click("Canvas/LockerPanel/Arrows/HatPrev");
         Host.Frame();
         Assert.Equal("Wizard Hat", Text("Canvas/LockerPanel/Arrows/HatName"));
-        RunUntilSaved("\\\"hatID\\\":15");
+        Saves("\\\"hatID\\\":15");
         Assert.Equal(new[] { "Boots(Clone)", "Shorts(Clone)", "Wizard Hat(Clone)", "Wizard Robe(Clone)" }, Worn());
         Assert.Equal((18, 15), (Data.myLocker.shirtID, Data.myLocker.hatID));
     }
@@ -102,17 +110,17 @@ public class BackendTests : GameTest
         Assert.False(Shown("Canvas/LockerPanel/Slots"));
         Assert.False(Shown("Canvas/LockerPanel/ShirtPanel/Content/Tile(Clone)[1]"));
         Click("Canvas/LockerPanel/ShirtPanel/Content/Tile(Clone)");
-        RunUntilSaved("\\\"shirtID\\\":8,");
+        Saves("\\\"shirtID\\\":8,");
         Click("Canvas/LockerPanel/Tabs/Face");
         Click("Canvas/LockerPanel/FacePanel/Content/Tile(Clone)");
-        RunUntilSaved("\\\"faceID\\\":14,");
+        Saves("\\\"faceID\\\":14,");
         Assert.Equal("Smile", Get<SkinnedMeshRenderer>("Canvas/LockerPanel/LockerCharacter/Face").material.mainTexture.name);
         Click("Canvas/LockerPanel/Tabs/Hat");
         Host.Frame();
         Assert.Equal(new[] { "Cap", "Beanie" }, new[] { 0, 1 }.Select(i => Text($"Canvas/LockerPanel/HatPanel/Content/Tile(Clone)[{i}]")));
         Assert.Equal("Beanie", Get<Image>("Canvas/LockerPanel/HatPanel/Content/Tile(Clone)[1]/Sprite").sprite.name);
         Click("Canvas/LockerPanel/HatPanel/Clear");
-        RunUntilSaved("\\\"hatID\\\":-1,");
+        Saves("\\\"hatID\\\":-1,");
         Click("Canvas/LockerPanel/Tabs/Back");
         Host.Frame();
         Assert.Equal(("Plain Tee", "Plain Tee", "Smile", "None", "Empty"), (Text("Canvas/LockerPanel/Slots/ShirtSlot"),

@@ -64,10 +64,10 @@ public abstract class GameTest : IDisposable
         return port;
     }
 
-    /// <summary>Starts the game as the README's start command does.</summary>
+    /// <summary>Starts the game as the README's start command does; with no backend given, against a port where none runs.</summary>
     protected void StartMenu(string backendUrl = null)
     {
-        Scenes.Register(backendUrl);
+        Scenes.Register(backendUrl ?? "http://127.0.0.1:" + FreePort() + "/mafia/php/");
         SceneManager.LoadScene("MainMenu");
         Host.Frame();
     }

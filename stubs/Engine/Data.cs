@@ -59,13 +59,14 @@ namespace UnityEngine.Networking
         public string text { get; internal set; }
     }
 
+    /// <summary>Game time waits for the answer: a coroutine that yields this resumes the next frame with it.</summary>
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
         internal Task task;
-        public override bool isDone => task.IsCompleted;
+        public override bool isDone { get { task.Wait(); return true; } }
     }
 
-    /// <summary>A form POST sent for real with HttpClient; the coroutine waits on its operation.</summary>
+    /// <summary>A form POST sent for real with HttpClient; its answer or error is there by the next frame.</summary>
     public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
@@ -87,8 +88,8 @@ namespace UnityEngine.Networking
         {
             try
             {
-                using HttpResponseMessage response = await client.PostAsync(url, new FormUrlEncodedContent(form.fields));
-                downloadHandler.text = await response.Content.ReadAsStringAsync();
+                using HttpResponseMessage response = await client.PostAsync(url, new FormUrlEncodedContent(form.fields)).ConfigureAwait(false);
+                downloadHandler.text = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                 if (response.IsSuccessStatusCode) result = Result.Success;
                 else { result = Result.ProtocolError; error = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase; }
             }
