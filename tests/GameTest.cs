@@ -78,7 +78,7 @@ public abstract class GameTest : IDisposable
     protected static T Get<T>(string path) => Screen.Find(path).GetComponent<T>();
     protected static void Key(KeyCode key) { Host.Press(key); Host.Frame(); }
 
-    /// <summary>Runs frames until the condition holds; real time passes too, for sockets and web requests.</summary>
+    /// <summary>Runs frames until the condition holds; real time passes too, for sockets.</summary>
     protected static void RunUntil(Func<bool> condition, string what, int seconds = 10)
     {
         DateTime end = DateTime.Now.AddSeconds(seconds);

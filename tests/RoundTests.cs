@@ -147,7 +147,7 @@ public class RoundTests : GameTest
     }
 
     [Fact]
-    public void J16_RulesKickNeedsHalfTheVotesHealSavesDeadDoctorAndWizardAreSkippedTheChoiceStillDies()
+    public void J16_RulesKickNeedsHalfTheVotesHealSavesDeadDoctorAndWizardAreSkippedAndTheChoiceStillDies()
     {
         StartTen();
         PlayerController[] mafia = Of(PlayerRole.Mafia);
