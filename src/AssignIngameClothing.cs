@@ -37,7 +37,7 @@ public class AssignIngameClothing : NetworkBehaviour
             return;
         }
         Data.myLocker = Data.LoadLocker();
-        CmdSetOriginId();
+        CmdSetOriginId(Data.myLocker);
         CmdAssignClothing(Data.myLocker.shirtID);
         CmdAssignClothing(Data.myLocker.pantsID);
         CmdAssignClothing(Data.myLocker.shoeID);
@@ -71,24 +71,19 @@ public class AssignIngameClothing : NetworkBehaviour
     }
 
     [Command]
-    public void CmdSetOriginId()
+    public void CmdSetOriginId(LockerInventory locker)
     {
-        originShirtID = Data.myLocker.shirtID;
-        originPantsID = Data.myLocker.pantsID;
-        originShoeID = Data.myLocker.shoeID;
-        originHatID = Data.myLocker.hatID;
-        originFacewareID = Data.myLocker.facewareID;
-        originFaceID = Data.myLocker.faceID;
-        originBackblingID = Data.myLocker.backblingID;
+        originShirtID = locker.shirtID;
+        originPantsID = locker.pantsID;
+        originShoeID = locker.shoeID;
+        originHatID = locker.hatID;
+        originFacewareID = locker.facewareID;
+        originFaceID = locker.faceID;
+        originBackblingID = locker.backblingID;
     }
     public void SetMafiaClothing()
     {
-        shirtID = -1;
-        pantsID = -1;
-        shoeID = -1;
-        hatID = -1;
-        facewareID = -1;
-        backblingID = -1;
+        CmdClearClothing();
 
         for (int i = 0; i < database.mafiaClothing.Length; i++)
         {
@@ -97,12 +92,7 @@ public class AssignIngameClothing : NetworkBehaviour
     }
     public void SetDoctorClothing()
     {
-        shirtID = -1;
-        pantsID = -1;
-        shoeID = -1;
-        hatID = -1;
-        facewareID = -1;
-        backblingID = -1;
+        CmdClearClothing();
 
         for (int i = 0; i < database.doctorClothing.Length; i++)
         {
@@ -111,12 +101,7 @@ public class AssignIngameClothing : NetworkBehaviour
     }
     public void SetWizardClothing()
     {
-        shirtID = -1;
-        pantsID = -1;
-        shoeID = -1;
-        hatID = -1;
-        facewareID = -1;
-        backblingID = -1;
+        CmdClearClothing();
 
         for (int i = 0; i < database.wizardClothing.Length; i++)
         {
@@ -125,12 +110,7 @@ public class AssignIngameClothing : NetworkBehaviour
     }
     public void SetOriginClothing()
     {
-        shirtID = -1;
-        pantsID = -1;
-        shoeID = -1;
-        hatID = -1;
-        facewareID = -1;
-        backblingID = -1;
+        CmdClearClothing();
 
         CmdAssignClothing(originShirtID);
         CmdAssignClothing(originPantsID);
@@ -139,6 +119,17 @@ public class AssignIngameClothing : NetworkBehaviour
         CmdAssignClothing(originFacewareID);
         CmdAssignClothing(originBackblingID);
         CmdAssignFace(originFaceID);
+    }
+
+    [Command]
+    public void CmdClearClothing()
+    {
+        shirtID = -1;
+        pantsID = -1;
+        shoeID = -1;
+        hatID = -1;
+        facewareID = -1;
+        backblingID = -1;
     }
 
     [Command]

@@ -13,38 +13,38 @@ public class AssignRole : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        villgers = players;
+        villgers = new List<string>(players);
         int t_a;
         int t_b;
         int t_c;
 
         for(int i = 0; i < 6; i++)
         {
-            int rando = 0;
-            while (rando == 0)
+            int rando = -1;
+            while (rando == -1)
             {
                 rando = Random.Range(0, players.Count);
                 if (selected.Contains(players[rando]))
                 {
-                    rando = 0;
+                    rando = -1;
                 }
             }
             if(!selected.Contains(players[rando]))
             {
                 selected.Add(players[rando]);
-                villgers.Remove(villgers[rando]);
+                villgers.Remove(players[rando]);
             }
         }
 
         for(int i = 0; i < 3; i++)
         {
-            int rando = 0;
-            while (rando == 0)
+            int rando = -1;
+            while (rando == -1)
             {
                 rando = Random.Range(0, selected.Count);
                 if (mafia.Contains(selected[rando]))
                 {
-                    rando = 0;
+                    rando = -1;
                 }
             }
             if(!mafia.Contains(selected[rando]))

@@ -58,6 +58,7 @@ public class ClothingCutsceneAssigner : MonoBehaviour
 			Destroy(shoesObject);
 			Destroy(faceWareObject);
 			Destroy(backblingObject);
+			currentHatID = currentFacewareID = -1;
 			foreach (ClothingItem wizard in GetComponent<ClothingInventory>().database.wizardClothing)
             {
 				AssignClothing(wizard.id);
@@ -72,6 +73,7 @@ public class ClothingCutsceneAssigner : MonoBehaviour
             Destroy(shoesObject);
             Destroy(faceWareObject);
             Destroy(backblingObject);
+            currentHatID = currentFacewareID = -1;
             foreach (ClothingItem mafia in GetComponent<ClothingInventory>().database.mafiaClothing)
             {
                 AssignClothing(mafia.id);
@@ -86,6 +88,7 @@ public class ClothingCutsceneAssigner : MonoBehaviour
             Destroy(shoesObject);
             Destroy(faceWareObject);
             Destroy(backblingObject);
+            currentHatID = currentFacewareID = -1;
             foreach (ClothingItem doctor in GetComponent<ClothingInventory>().database.doctorClothing)
             {
                 AssignClothing(doctor.id);
@@ -100,6 +103,7 @@ public class ClothingCutsceneAssigner : MonoBehaviour
             Destroy(shoesObject);
             Destroy(faceWareObject);
             Destroy(backblingObject);
+            currentHatID = currentFacewareID = -1;
             InstantiateClothing();
             return;
 		}
@@ -115,6 +119,7 @@ public class ClothingCutsceneAssigner : MonoBehaviour
         Destroy(shoesObject);
         Destroy(faceWareObject);
         Destroy(backblingObject);
+        currentHatID = currentFacewareID = -1;
         InstantiateClothing();
     }
     /// <summary>

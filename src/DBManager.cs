@@ -11,7 +11,7 @@ public class DBManager : MonoBehaviour
     public static string coins;
     public static string inv;
     bool updated = false;
-    [SerializeField] public string backendUrl = "http://game-backend.example/mafia/php/";
+    [SerializeField] public string backendUrl = "https://game-backend.example/mafia/php/";
 
     public void Start() {
         inv = null;

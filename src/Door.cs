@@ -27,12 +27,12 @@ public class Door : NetworkBehaviour
         {
             // Only the local Z angle is driven; Slerp with deltaTime times smooth eases toward the
             // target rather than reaching it at a fixed speed.
-            Quaternion targetRotation = Quaternion.Euler(door.transform.localRotation.x,door.transform.localRotation.y,DoorOpenAngle);
+            Quaternion targetRotation = Quaternion.Euler(door.transform.localEulerAngles.x,door.transform.localEulerAngles.y,DoorOpenAngle);
             door.transform.localRotation = Quaternion.Slerp(door.transform.localRotation,targetRotation, Time.deltaTime * smooth);
         }
         if (doorOpen == false)
         {
-            Quaternion targetRotation = Quaternion.Euler(door.transform.localRotation.x,door.transform.localRotation.y,DoorCloseAngle);
+            Quaternion targetRotation = Quaternion.Euler(door.transform.localEulerAngles.x,door.transform.localEulerAngles.y,DoorCloseAngle);
             door.transform.localRotation = Quaternion.Slerp(door.transform.localRotation,targetRotation, Time.deltaTime * smooth);
         }
     }

@@ -82,7 +82,7 @@ public class InGameManager : NetworkBehaviour
         instance = GetComponent<InGameManager>();
     }
 
-    private void FixedUpdate()
+    private void LateUpdate()
     {
         if (Input.GetKeyDown("t"))
         {
@@ -107,7 +107,7 @@ public class InGameManager : NetworkBehaviour
                 {
                     villgers.Add(players[i]);
                 }
-                if (!villgers.Contains(players[i]))
+                if (!remainingPlayers.Contains(players[i]))
                 {
                     remainingPlayers.Add(players[i]);
                 }
@@ -359,9 +359,10 @@ public class InGameManager : NetworkBehaviour
         SBM.setDay = newValue;
     }
 
-    [Command]
-    public void CmdOnVote(PlayerController player)
+    [Command(requiresAuthority = false)]
+    public void CmdOnVote(PlayerController player, NetworkConnectionToClient sender = null)
     {
+        PlayerController myPlayer = sender.identity.GetComponent<NetworkGamePlayer>().player;
         if (player == myPlayer) { return; }
         RpcOnVote(player.netIdentity, myPlayer.netIdentity);
     }
@@ -374,9 +375,10 @@ public class InGameManager : NetworkBehaviour
         Debug.Log("Stark ass red");
     }
 
-    [Command]
-    public void CmdOnKill(PlayerController player)
+    [Command(requiresAuthority = false)]
+    public void CmdOnKill(PlayerController player, NetworkConnectionToClient sender = null)
     {
+        PlayerController myPlayer = sender.identity.GetComponent<NetworkGamePlayer>().player;
         if (player == myPlayer) { return; }
         RpcOnKill(player.netIdentity, myPlayer.netIdentity);
     }
@@ -387,9 +389,10 @@ public class InGameManager : NetworkBehaviour
         playerIdentity.GetComponent<PlayerController>().killVotes.Add(myIdentity.GetComponent<PlayerController>());
     }
 
-    [Command]
-    public void CmdOnHeal(PlayerController player)
+    [Command(requiresAuthority = false)]
+    public void CmdOnHeal(PlayerController player, NetworkConnectionToClient sender = null)
     {
+        PlayerController myPlayer = sender.identity.GetComponent<NetworkGamePlayer>().player;
         if (player == myPlayer) { return; }
         RpcOnHeal(player.netIdentity, myPlayer.netIdentity);
     }
@@ -400,11 +403,12 @@ public class InGameManager : NetworkBehaviour
         playerIdentity.GetComponent<PlayerController>().isSaved = true;
     }
 
-    [Command]
-    public void CmdOnWatch(PlayerController player)
+    [Command(requiresAuthority = false)]
+    public void CmdOnWatch(PlayerController player, NetworkConnectionToClient sender = null)
     {
+        PlayerController myPlayer = sender.identity.GetComponent<NetworkGamePlayer>().player;
         if (player == myPlayer) { return; }
-        RpcOnWatch(player.netIdentity, myPlayer.netIdentity);
+        myPlayer.RpcTellRole(player.playerRole, player.DisplayName);
     }
 
     [ClientRpc]
@@ -436,7 +440,7 @@ public class InGameManager : NetworkBehaviour
             yield return new WaitForSeconds(1);
         }
 
-        GetComponent<SkyboxManager>().setDay = true;
+        setDay = true;
 
         StartCoroutine(StartMafia());
     }
@@ -450,7 +454,7 @@ public class InGameManager : NetworkBehaviour
 
         currentTurn = Turn.Assembly;
 
-        GetComponent<SkyboxManager>().setDay = true;
+        setDay = true;
 
         yield return new WaitForSeconds(0);
 
@@ -479,6 +483,7 @@ public class InGameManager : NetworkBehaviour
 
         if (playerKicked != null && MostVotes >= remainingPlayers.Count / 2)
         {
+            playerKicked.RpcKill();
             playerKicked.gameObject.SetActive(false);
         }
 
@@ -494,7 +499,7 @@ public class InGameManager : NetworkBehaviour
 
         currentTurn = Turn.Mafia;
 
-        GetComponent<SkyboxManager>().setDay = false;
+        setDay = false;
 
         yield return new WaitForSeconds(0);
 
@@ -533,7 +538,7 @@ public class InGameManager : NetworkBehaviour
             player.hasVoted = false;
         }
 
-        if (doctor.isDead)
+        if (doctor == null || doctor.isDead)
         {
             foreach (PlayerController player in players)
                 if (player.isChoosen) player.RpcKill();
@@ -583,7 +588,7 @@ public class InGameManager : NetworkBehaviour
             player.hasVoted = false;
         }
 
-        if (wizard.isDead)
+        if (wizard == null || wizard.isDead)
         {
             StartCoroutine(StartVengeful());
         }
@@ -612,7 +617,7 @@ public class InGameManager : NetworkBehaviour
             player.hasVoted = false;
         }
 
-        if (!vengeful.isDead || vengenceServed)
+        if (vengeful == null || !vengeful.isDead || vengenceServed)
         {
             StartCoroutine(StartMorning());
         }

@@ -49,12 +49,8 @@ public class Interact : NetworkBehaviour
                     // round trip behind the key press.
                     hit.collider.gameObject.transform.root.GetComponent<Door>().CmdInteract();
                 }
-                interactUI.position = hit.collider.bounds.center;
-                // The prompt is placed at the collider's world centre, and its local offset is
-                // then multiplied by the HUD canvas scale factor. For example, at a scale factor
-                // of 2 an offset of (50, 20) becomes (100, 40), with z set to 0.
-                float hudscale = GameObject.Find("HUD").GetComponent<Canvas>().scaleFactor;
-                interactUI.localPosition = new Vector3(interactUI.localPosition.x * hudscale, interactUI.localPosition.y * hudscale, 0);
+                // The prompt goes where the player's camera shows the collider's centre on the screen.
+                interactUI.position = camera.GetComponent<Camera>().WorldToScreenPoint(hit.collider.bounds.center);
                 interactUI.gameObject.SetActive(true);
             }
             else

@@ -623,7 +623,7 @@ public class PlayerController : NetworkBehaviour
     [Command]
     public void CmdOnVote(PlayerController player)
     {
-        if (player == myPlayer)
+        if (player == this)
         {
             return;
         }
@@ -634,7 +634,7 @@ public class PlayerController : NetworkBehaviour
     [Command]
     public void CmdOnKill(PlayerController player)
     {
-        if (player == myPlayer && player.playerRole != PlayerRole.Mafia)
+        if (player == this || player.playerRole == PlayerRole.Mafia)
         {
             return;
         }
@@ -658,7 +658,7 @@ public class PlayerController : NetworkBehaviour
     [Command]
     public void CmdOnTake(PlayerController player)
     {
-        if (player == myPlayer && player.playerRole != PlayerRole.Vengeful)
+        if (player == this || playerRole != PlayerRole.Vengeful || gameManager.currentTurn != InGameManager.Turn.Vengeful)
         {
             return;
         }

@@ -21,13 +21,13 @@ public class RoleRevealScene : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // MafiaObj runs first and leaves currentInd at 1. VillagerObj reads that value for the
-        // position of its own figure, so the order of these two calls matters.
+        // A mafia player's own figure wears the mafia set; anyone else's wears their own outfit.
+        // Either way the lineup holds one figure of the player.
         if (myPlayer.playerRole == PlayerRole.Mafia)
         {
-            MafiaObj();
+            VengefulObj();
         }
-        VillagerObj();
+        else VillagerObj();
     }
     private void VillagerObj()
     {
@@ -113,11 +113,11 @@ public class RoleRevealScene : MonoBehaviour
 
         GameObject myChar = Instantiate(prefab, new Vector3(parentObj.position.x + x_Space * (currentInd % playerCount), parentObj.position.y, parentObj.position.z + y_Space * (currentInd % playerCount)), Quaternion.identity, parentObj);
         myChar.GetComponent<ClothingCutsceneAssigner>().role = -1;
+        myChar.GetComponent<ClothingCutsceneAssigner>().ManualInstantiateClothing();
         for (int i = 0; i < myPlayer.GetComponent<AssignIngameClothing>().database.mafiaClothing.Length; i++)
         {
             myChar.GetComponent<ClothingCutsceneAssigner>().AssignClothing(myPlayer.GetComponent<AssignIngameClothing>().database.mafiaClothing[i].id);
         }
-        myChar.GetComponent<ClothingCutsceneAssigner>().ManualInstantiateClothing();
         currentInd = 1;
         for (int i = 0; i < players.Count; i++)
         {

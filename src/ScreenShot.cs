@@ -20,13 +20,16 @@ public class ScreenShot : MonoBehaviour
     
     public void SaveTexture()
     {
-        var bytes = toTexture2D(rt).EncodeToPNG();
+        Texture2D tex = toTexture2D(rt);
+        var bytes = tex.EncodeToPNG();
+        Destroy(tex);
+        Directory.CreateDirectory("C:/Mafia/ScreenShots");
         File.WriteAllBytes("C:/Mafia/ScreenShots/SavedScreen.png", bytes);
     }
 
     private Texture2D toTexture2D(RenderTexture rTex)
     {
-        Texture2D tex = new Texture2D(1920, 1080, TextureFormat.RGB24, false);
+        Texture2D tex = new Texture2D(rTex.width, rTex.height, TextureFormat.RGB24, false);
         RenderTexture.active = rTex;
         tex.ReadPixels(new Rect(0, 0, rTex.width, rTex.height), 0, 0);
         tex.Apply();

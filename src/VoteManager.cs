@@ -6,7 +6,7 @@ public class VoteManager : NetworkBehaviour
     [SyncVar]
     private PlayerController myPlayer;
 
-    public override void OnStartAuthority()
+    public override void OnStartServer()
     {
         myPlayer = GetComponent<PlayerController>();
     }
@@ -80,7 +80,7 @@ public class VoteManager : NetworkBehaviour
         {
             return;
         }
-        RpcOnWatch(player.netIdentity, myPlayer.netIdentity);
+        myPlayer.RpcTellRole(player.playerRole, player.DisplayName);
     }
 
     [ClientRpc]

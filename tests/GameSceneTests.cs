@@ -123,8 +123,13 @@ public class GameSceneTests : GameTest
         StartMenu();
         HostAndStart();
         Transform hinge = Screen.Find("Door/Hinge").transform;
+        hinge.localRotation = Quaternion.Euler(0, 90, 0);
         Host.Frame();
         Assert.Equal("Press 'E' to Open Door", Text("HUD/GameHUD/Binds/Interact"));
+        // over the door on the screen: centred, below the eye line
+        Vector3 prompt = Screen.Find("HUD/GameHUD/Binds/Interact").transform.position;
+        Assert.Equal(960, prompt.x, 0);
+        Assert.InRange(prompt.y, 1, 539);
         Key(KeyCode.E);
         Host.Frame();
         Assert.Equal("Press 'E' to Close Door", Text("HUD/GameHUD/Binds/Interact"));
@@ -136,6 +141,7 @@ public class GameSceneTests : GameTest
         Key(KeyCode.E);
         Host.Run(5);
         Assert.Equal(110, hinge.localRotation.eulerAngles.z, 0);
+        Assert.Equal(90, hinge.localRotation.eulerAngles.y, 0);
         Assert.False(Shown("HUD/GameHUD/Binds/Interact"));
     }
 

@@ -138,17 +138,22 @@ public class MenuTests : GameTest
     [Fact]
     public void J22_AssignRoleDrawsSixDistinctRoles()
     {
-        List<string> names = Enumerable.Range(1, 10).Select(i => "P" + i).ToList();
+        bool firstDrawn = false;
         for (int draw = 0; draw < 30; draw++)
         {
+            // ten players, or as few as six
+            List<string> names = Enumerable.Range(1, draw % 2 == 0 ? 10 : 6).Select(i => "P" + i).ToList();
             var roles = new GameObject("Roles").AddComponent<AssignRole>();
             roles.players = new List<string>(names);
             Host.Frame();
+            Assert.Equal(names, roles.players);
             Assert.Equal(3, roles.mafia.Count);
             var drawn = roles.mafia.Concat(new[] { roles.wizard, roles.doctor, roles.vengeful }).ToList();
             Assert.Equal(6, drawn.Distinct().Count());
             Assert.Equal(names, drawn.Concat(roles.villgers).OrderBy(n => int.Parse(n.Substring(1))));
+            firstDrawn |= drawn.Contains("P1");
         }
+        Assert.True(firstDrawn, "the first player was never drawn");
     }
 
     [Fact]
@@ -188,10 +193,14 @@ public class MenuTests : GameTest
         }
         Assert.Equal(new[] { "Wizard Hat", "Wizard Robe" }, Dress(0));
         Assert.Equal(new[] { "Fedora", "Suit Jacket", "Suit Pants" }, Dress(1));
+        Assert.Equal(new[] { "Fedora", "Suit Jacket", "Suit Pants" }, Dress(1));
         Assert.Equal(new[] { "Doctor Coat", "Surgical Mask" }, Dress(2));
         (dresser.shirtID, dresser.pantsID, dresser.shoeID, dresser.hatID, dresser.facewareID) = (9, 7, 1, 4, 20);
         Assert.Equal(new[] { "Boots", "Cap", "Glasses", "Hoodie", "Jeans" }, Dress(-1));
         Assert.Equal("Smile", character.transform.Find("Face").GetComponent<SkinnedMeshRenderer>().material.mainTexture.name);
+        dresser.ManualInstantiateClothing();
+        Host.Frame();
+        Assert.Equal(new[] { "Boots", "Cap", "Glasses", "Hoodie", "Jeans" }, Clothes(character));
         dresser.AssignClothing(4);
         dresser.AssignClothing(20);
         Host.Frame();

@@ -28,7 +28,7 @@ public class RoundTests : GameTest
         {
             p.CmdSetGamePlayer(p.connectionToClient.identity.GetComponent<NetworkGamePlayer>());
             p.CmdSetGameManager(game);
-            p.GetComponent<AssignIngameClothing>().CmdSetOriginId();
+            p.GetComponent<AssignIngameClothing>().CmdSetOriginId(new LockerInventory { shirtID = 9 });
         }
         RunUntil(() => game.doctor != null, "the roles");
         host = Host.AllLive<PlayerController>().Single(p => p.hasAuthority);
@@ -61,6 +61,14 @@ public class RoundTests : GameTest
     [Fact]
     public void J14_TurnsRunInOrderAndTheSkyTurnsToNightAndBack()
     {
+        // alone, no one is dealt a role: the night goes from the Mafia's turn straight to the Assembly
+        StartMenu();
+        HostAndStart();
+        game = GameObject.Find("Manager").GetComponent<InGameManager>();
+        Next(Mafia);
+        Next(Assembly);
+        Restart();
+
         StartTen();
         SkyboxManager sky = game.SBM;
         Host.Run(28);
@@ -71,12 +79,14 @@ public class RoundTests : GameTest
         Host.Run(2);
         Assert.Equal(sky.nightSceneLightColor, (Color32)sky.sceneLight.color);
         Assert.Equal(new Vector2(1.5f, 0), sky.skyboxMat.GetTextureOffset("_MainTex"));
+        Assert.False(game.setDay);
         Next(Doctor);
         Next(Wizard);
         Next(Assembly);
         Host.Run(2);
         Assert.Equal(sky.daySceneLightColor, (Color32)sky.sceneLight.color);
         Assert.Equal(new Vector2(1, 0), sky.skyboxMat.GetTextureOffset("_MainTex"));
+        Assert.True(game.setDay);
         Next(Mafia);
     }
 
@@ -97,11 +107,11 @@ public class RoundTests : GameTest
         Color32 colour = Color.red;
         Assert.Equal(colour, (Color32)role.color);
         Host.Frame();
-        // the mafia player's own figure in the mafia set, then ten in the players' outfits
+        // the mafia player's own figure in the mafia set, then the nine others in their own outfits
         Transform[] lineup = Screen.Find("RoleReveal(Clone)/Lineup").transform.Cast<Transform>().ToArray();
         Assert.True(lineup[0].Find("Suit Jacket(Clone)") && lineup[0].Find("Suit Pants(Clone)") && lineup[0].Find("Fedora(Clone)"));
-        Assert.Equal(10, lineup.Count(c => c.Find("Plain Tee(Clone)") && c.Find("Jeans(Clone)")));
-        Assert.Equal(11, lineup.Length);
+        Assert.Equal(9, lineup.Count(c => c.Find("Hoodie(Clone)") && c.Find("Jeans(Clone)")));
+        Assert.Equal(10, lineup.Length);
         Assert.False(GameObject.Find("Ambient").GetComponent<Light>().enabled);
         Assert.False(GameObject.Find("SunLight").GetComponent<Light>().enabled);
         Assert.False(host.cam.gameObject.activeSelf);
@@ -138,6 +148,7 @@ public class RoundTests : GameTest
         foreach (PlayerController p in game.players.Where(p => p != host && p != kicked).Take(4)) p.CmdOnVote(kicked);
         Next(Mafia);
         Assert.False(kicked.gameObject.activeSelf);
+        Assert.True(kicked.isDead);
 
         host.CmdOnWatch(kicked);
         Assert.Equal(kicked.DisplayName, Text("HUD/WizardRevealText(Clone)/Username"));
@@ -199,6 +210,13 @@ public class RoundTests : GameTest
         Assert.Equal(new[] { host, host }, target.kickVotes.Concat(target.killVotes));
         Assert.True(target.isSaved);
         Assert.Equal("Mafia", Text("HUD/WizardRevealText(Clone)/Role"));
+
+        // another player's vote through its VoteManager, and its kill through the manager, count as that player's
+        PlayerController voter = Villager;
+        voter.GetComponent<VoteManager>().CmdOnVote(target);
+        game.CmdOnKill(target, voter.connectionToClient);
+        Assert.Equal(new[] { host, voter }, target.kickVotes);
+        Assert.Equal(new[] { host, voter }, target.killVotes);
     }
 
     [Fact]
@@ -206,6 +224,8 @@ public class RoundTests : GameTest
     {
         StartTen();
         Next(Mafia);
+        game.vengeful.CmdOnTake(Villager);
+        Assert.False(Villager.isDead);
         Next(Doctor);
         Next(Wizard);
         Next(Assembly);
@@ -216,6 +236,8 @@ public class RoundTests : GameTest
         Assert.True(game.vengeful.isDead);
         Next(Vengeful);
         PlayerController target = Of(PlayerRole.Mafia).First(p => p != host);
+        Villager.CmdOnTake(target);
+        Assert.False(target.isDead);
         game.vengeful.CmdOnTake(target);
         Assert.True(target.isDead);
         Next(Assembly);

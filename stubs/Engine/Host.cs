@@ -66,9 +66,6 @@ namespace UnityEngine
 
         public static void Press(KeyCode key)
         {
-            // GetKeyDown in FixedUpdate only sees frames that have a fixed step, as in Unity; a
-            // press is put on such a frame.
-            if (6 * (fixedSteps + 1) > 5 * (frame + 1)) Frame();
             pressed.Add(key);
             releaseAfterFrame.Add(key);
         }
@@ -104,6 +101,7 @@ namespace UnityEngine
             foreach (Component c in Behaviours()) if (Runs(c)) Send(c, "Update");
             foreach (MonoBehaviour m in Behaviours().OfType<MonoBehaviour>())
                 foreach (Coroutine co in m.coroutines.ToList()) if (!co.done && co.Ready(false)) co.Step();
+            foreach (Component c in Behaviours()) if (Runs(c)) Send(c, "LateUpdate");
             AfterUpdate?.Invoke();
             endOfFramePhase = true;
             foreach (MonoBehaviour m in Behaviours().OfType<MonoBehaviour>())

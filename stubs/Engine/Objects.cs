@@ -233,6 +233,7 @@ namespace UnityEngine
         internal readonly List<Transform> children = new List<Transform>();
         public Vector3 localPosition;
         public Quaternion localRotation = Quaternion.identity;
+        public Vector3 localEulerAngles => localRotation.eulerAngles;
         public Vector3 localScale = Vector3.one;
 
         public new string name { get => owner.name; set => owner.name = value; }

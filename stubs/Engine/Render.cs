@@ -98,14 +98,22 @@ namespace UnityEngine
         public Color color = Color.white;
     }
 
-    public class Camera : Behaviour { }
+    public class Camera : Behaviour
+    {
+        /// <summary>A 1920 x 1080 pixel screen seen with a vertical field of view of 60 degrees; z is the depth.</summary>
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 p = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+            float focal = 540 / (float)System.Math.Tan(System.Math.PI / 6);
+            return new Vector3(960 + p.x * focal / p.z, 540 + p.y * focal / p.z, p.z);
+        }
+    }
 
     public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
     public class Canvas : Behaviour
     {
         public RenderMode renderMode;
-        public float scaleFactor = 1;
     }
 
     public class Animator : Behaviour
