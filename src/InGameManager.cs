@@ -450,6 +450,7 @@ public class InGameManager : NetworkBehaviour
         foreach (PlayerController player in players)
         {
             player.hasVoted = false;
+            player.kickVotes.Clear();
         }
 
         currentTurn = Turn.Assembly;
@@ -495,6 +496,7 @@ public class InGameManager : NetworkBehaviour
         foreach (PlayerController player in players)
         {
             player.hasVoted = false;
+            player.killVotes.Clear();
         }
 
         currentTurn = Turn.Mafia;

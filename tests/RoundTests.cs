@@ -164,7 +164,7 @@ public class RoundTests : GameTest
         PlayerController[] mafia = Of(PlayerRole.Mafia);
         PlayerController spared = Villager;
         Next(Mafia);
-        mafia[0].CmdOnKill(spared);
+        foreach (PlayerController m in mafia) m.CmdOnKill(spared);
         Next(Doctor);
         game.doctor.CmdOnHeal(spared);
         Next(Wizard);
@@ -175,12 +175,15 @@ public class RoundTests : GameTest
         Next(Mafia);
         Assert.True(spared.gameObject.activeSelf);
 
+        // votes count in their own turn only
         mafia[0].CmdOnKill(game.wizard);
         mafia[1].CmdOnKill(game.wizard);
         Next(Doctor);
         Next(Assembly);
         Assert.True(game.wizard.isDead);
+        Assert.False(spared.isDead);
         Next(Mafia);
+        Assert.True(spared.gameObject.activeSelf);
         foreach (PlayerController m in mafia) m.CmdOnKill(game.doctor);
         Next(Doctor);
         Next(Assembly);
