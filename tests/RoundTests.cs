@@ -223,7 +223,7 @@ public class RoundTests : GameTest
     }
 
     [Fact]
-    public void Issue7_TheVengefulTurnFollowsTheWizardsOnceTheVengefulIsDeadAndOnlyOnce()
+    public void J14_TheVengefulTurnFollowsTheWizardsOnceTheVengefulIsDeadAndOnlyOnce()
     {
         StartTen();
         Next(Mafia);
