@@ -14,9 +14,9 @@ public class AssignRole : MonoBehaviour
     void Start()
     {
         villgers = new List<string>(players);
-        int t_a;
-        int t_b;
-        int t_c;
+        int wizardIndex;
+        int doctorIndex;
+        int vengefulIndex;
 
         for(int i = 0; i < 6; i++)
         {
@@ -54,21 +54,21 @@ public class AssignRole : MonoBehaviour
             }
         }
 
-        t_a = Random.Range(0, selected.Count);
-        wizard = selected[t_a];
+        wizardIndex = Random.Range(0, selected.Count);
+        wizard = selected[wizardIndex];
 
-        t_b = 0;
-        while(t_b == t_a && t_b <= 3){
-            t_b = Random.Range(0, selected.Count);
+        doctorIndex = 0;
+        while(doctorIndex == wizardIndex && doctorIndex <= 3){
+            doctorIndex = Random.Range(0, selected.Count);
         }
-        doctor = selected[t_b];
+        doctor = selected[doctorIndex];
 
-        t_c = 0;
-        while(t_c == t_b && t_b <= 3 || t_c == t_a && t_b <= 3)
+        vengefulIndex = 0;
+        while(vengefulIndex == doctorIndex && doctorIndex <= 3 || vengefulIndex == wizardIndex && doctorIndex <= 3)
         {
-            t_c = Random.Range(0, selected.Count);
+            vengefulIndex = Random.Range(0, selected.Count);
         }
-        vengeful = selected[t_c];
+        vengeful = selected[vengefulIndex];
     }
 
     // Update is called once per frame

@@ -18,9 +18,9 @@ public class CloudsLoopNetwork : NetworkBehaviour
 
     public override void OnStartServer()
     {
-        GameObject fristCloud = Instantiate(clouds, new Vector3(0, startPos.y, startPos.z), Quaternion.identity);
-        NetworkServer.Spawn(fristCloud);
-        cloudslist.Add(fristCloud);
+        GameObject firstCloud = Instantiate(clouds, new Vector3(0, startPos.y, startPos.z), Quaternion.identity);
+        NetworkServer.Spawn(firstCloud);
+        cloudslist.Add(firstCloud);
     }
 
     [Server]

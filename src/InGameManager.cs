@@ -210,24 +210,24 @@ public class InGameManager : NetworkBehaviour
             }
         }
 
-        int wzrd = Random.Range(0, selected.Count);
-        wizard = selected[wzrd];
+        int wizardIndex = Random.Range(0, selected.Count);
+        wizard = selected[wizardIndex];
 
-        int doc = 0;
-        while (doc == wzrd && wzrd <= 3)
+        int doctorIndex = 0;
+        while (doctorIndex == wizardIndex && wizardIndex <= 3)
         {
-            doc = Random.Range(0, selected.Count);
+            doctorIndex = Random.Range(0, selected.Count);
         }
 
-        doctor = selected[doc];
+        doctor = selected[doctorIndex];
 
-        int vngfl = 0;
-        while ((vngfl == doc && wzrd <= 3) || (vngfl == wzrd && wzrd <= 3))
+        int vengefulIndex = 0;
+        while ((vengefulIndex == doctorIndex && wizardIndex <= 3) || (vengefulIndex == wizardIndex && wizardIndex <= 3))
         {
-            vngfl = Random.Range(0, selected.Count);
+            vengefulIndex = Random.Range(0, selected.Count);
         }
 
-        vengeful = selected[vngfl];
+        vengeful = selected[vengefulIndex];
 
 
         for (int i = 0; i < villgers.Count; i++)
@@ -283,19 +283,19 @@ public class InGameManager : NetworkBehaviour
     {
         for (int i = 0; i < players.Count; i++)
         {
-            InGameManager IGM1 = GameObject.Find("Manager").gameObject.GetComponent<InGameManager>();
-            GameObject vote = Instantiate(IGM1.playerUIButton, IGM1.voteBody.transform);
-            GameObject kill = Instantiate(IGM1.playerUIButton, IGM1.killBody.transform);
-            GameObject watch = Instantiate(IGM1.playerUIButton, IGM1.watchBody.transform);
-            GameObject heal = Instantiate(IGM1.playerUIButton, IGM1.healBody.transform);
-            GameObject take = Instantiate(IGM1.playerUIButton, IGM1.takeDownBody.transform);
-            PlayerController myPlayer = players[i];
+            InGameManager manager = GameObject.Find("Manager").gameObject.GetComponent<InGameManager>();
+            GameObject vote = Instantiate(manager.playerUIButton, manager.voteBody.transform);
+            GameObject kill = Instantiate(manager.playerUIButton, manager.killBody.transform);
+            GameObject watch = Instantiate(manager.playerUIButton, manager.watchBody.transform);
+            GameObject heal = Instantiate(manager.playerUIButton, manager.healBody.transform);
+            GameObject take = Instantiate(manager.playerUIButton, manager.takeDownBody.transform);
+            PlayerController player = players[i];
 
-            vote.transform.SetParent(IGM1.voteBody.transform, false);
-            kill.transform.SetParent(IGM1.killBody.transform, false);
-            watch.transform.SetParent(IGM1.watchBody.transform, false);
-            heal.transform.SetParent(IGM1.healBody.transform, false);
-            take.transform.SetParent(IGM1.takeDownBody.transform, false);
+            vote.transform.SetParent(manager.voteBody.transform, false);
+            kill.transform.SetParent(manager.killBody.transform, false);
+            watch.transform.SetParent(manager.watchBody.transform, false);
+            heal.transform.SetParent(manager.healBody.transform, false);
+            take.transform.SetParent(manager.takeDownBody.transform, false);
 
             vote.transform.Find("Display Name").GetComponent<TextMeshProUGUI>().text = players[i].DisplayName;
             kill.transform.Find("Display Name").GetComponent<TextMeshProUGUI>().text = players[i].DisplayName;
@@ -310,20 +310,20 @@ public class InGameManager : NetworkBehaviour
             NetworkServer.Spawn(heal);
             NetworkServer.Spawn(take);
 
-            RpcAddButtons(myPlayer.netIdentity, vote.GetComponent<NetworkIdentity>(), kill.GetComponent<NetworkIdentity>(), watch.GetComponent<NetworkIdentity>(), heal.GetComponent<NetworkIdentity>(), take.GetComponent<NetworkIdentity>());
+            RpcAddButtons(player.netIdentity, vote.GetComponent<NetworkIdentity>(), kill.GetComponent<NetworkIdentity>(), watch.GetComponent<NetworkIdentity>(), heal.GetComponent<NetworkIdentity>(), take.GetComponent<NetworkIdentity>());
         }
     }
 
     [ClientRpc]
     void RpcAddButtons(NetworkIdentity player, NetworkIdentity _vote, NetworkIdentity _kill, NetworkIdentity _watch, NetworkIdentity _heal, NetworkIdentity _take)
     {
-        InGameManager IGM1 = GameObject.Find("Manager").gameObject.GetComponent<InGameManager>();
+        InGameManager manager = GameObject.Find("Manager").gameObject.GetComponent<InGameManager>();
 
-        _vote.transform.SetParent(IGM1.voteBody.transform, false);
-        _kill.transform.SetParent(IGM1.killBody.transform, false);
-        _watch.transform.SetParent(IGM1.watchBody.transform, false);
-        _heal.transform.SetParent(IGM1.healBody.transform, false);
-        _take.transform.SetParent(IGM1.takeDownBody.transform, false);
+        _vote.transform.SetParent(manager.voteBody.transform, false);
+        _kill.transform.SetParent(manager.killBody.transform, false);
+        _watch.transform.SetParent(manager.watchBody.transform, false);
+        _heal.transform.SetParent(manager.healBody.transform, false);
+        _take.transform.SetParent(manager.takeDownBody.transform, false);
 
         _vote.transform.Find("Display Name").GetComponent<TextMeshProUGUI>().text = player.GetComponent<PlayerController>().DisplayName;
         _kill.transform.Find("Display Name").GetComponent<TextMeshProUGUI>().text = player.GetComponent<PlayerController>().DisplayName;

@@ -579,9 +579,9 @@ public class PlayerController : NetworkBehaviour
     {
         if (hasAuthority)
         {
-            GameObject roleRevealText = Instantiate(wizardRevealText, GameObject.Find("HUD").transform);
-            TextMeshProUGUI instanceUsernameText = roleRevealText.transform.Find("Username").GetComponent<TextMeshProUGUI>();
-            TextMeshProUGUI instanceRoleText = roleRevealText.transform.Find("Role").GetComponent<TextMeshProUGUI>();
+            GameObject instanceRevealText = Instantiate(wizardRevealText, GameObject.Find("HUD").transform);
+            TextMeshProUGUI instanceUsernameText = instanceRevealText.transform.Find("Username").GetComponent<TextMeshProUGUI>();
+            TextMeshProUGUI instanceRoleText = instanceRevealText.transform.Find("Role").GetComponent<TextMeshProUGUI>();
 
 
             gameHud.SetActive(false);
