@@ -135,7 +135,7 @@ public class AssignIngameClothing : NetworkBehaviour
     [Command]
     public void CmdAssignClothing(int id)
     {
-        ClothingItem item = new ClothingItem();
+        ClothingItem item;
         if (id > -1)
         {
             item = database.GetItem(id);
@@ -200,7 +200,7 @@ public class AssignIngameClothing : NetworkBehaviour
         {
             return;
         }
-        ClothingItem item = new ClothingItem();
+        ClothingItem item;
         if (id > -1)
         {
             item = database.GetItem(id);
@@ -294,7 +294,7 @@ public class AssignIngameClothing : NetworkBehaviour
     public void OnPantsChange(int oldId, int newId)
     {
         Debug.Log(newId);
-        ClothingItem newItem = new ClothingItem();
+        ClothingItem newItem;
         if (newId > -1)
         {
             newItem = database.GetItem(newId);
@@ -326,7 +326,7 @@ public class AssignIngameClothing : NetworkBehaviour
     public void OnShirtChange(int oldId, int newId)
     {
         Debug.Log(newId);
-        ClothingItem newItem = new ClothingItem();
+        ClothingItem newItem;
         if (newId > -1)
         {
             newItem = database.GetItem(newId);
@@ -359,7 +359,7 @@ public class AssignIngameClothing : NetworkBehaviour
     public void OnHatChange(int oldId, int newId)
     {
         Debug.Log(newId);
-        ClothingItem newItem = new ClothingItem();
+        ClothingItem newItem;
         if (newId > -1)
         {
             newItem = database.GetItem(newId);
@@ -391,7 +391,7 @@ public class AssignIngameClothing : NetworkBehaviour
     public void OnShoeChange(int oldId, int newId)
     {
         Debug.Log(newId);
-        ClothingItem newItem = new ClothingItem();
+        ClothingItem newItem;
         if (newId > -1)
         {
             newItem = database.GetItem(newId);
@@ -423,7 +423,7 @@ public class AssignIngameClothing : NetworkBehaviour
     public void OnFacewareChanged(int oldId, int newId)
     {
         Debug.Log(newId);
-        ClothingItem newItem = new ClothingItem();
+        ClothingItem newItem;
         if (newId > -1)
         {
             newItem = database.GetItem(newId);
@@ -455,7 +455,7 @@ public class AssignIngameClothing : NetworkBehaviour
     public void OnBackblingChanged(int oldId, int newId)
     {
         Debug.Log(newId);
-        ClothingItem newItem = new ClothingItem();
+        ClothingItem newItem;
         if (newId > -1)
         {
             newItem = database.GetItem(newId);
@@ -491,8 +491,7 @@ public class AssignIngameClothing : NetworkBehaviour
     }
     private void AssignFace(int id)
     {
-        FaceItem item = new FaceItem();
-        item = (FaceItem)database.GetItem(id);
+        FaceItem item = (FaceItem)database.GetItem(id);
         transform.Find("Mesh").transform.Find("Face").GetComponent<SkinnedMeshRenderer>().material.mainTexture = item.faceTexture;
     }
 }

@@ -35,11 +35,9 @@ public class CameraShake : MonoBehaviour
 
     private void Headbob(float p_z, float p_x_intensity, float p_y_intensity)
     {
-        float num = 1f;
-
         // Traces a figure eight, with x following cos(p_z) and y following sin(2 * p_z). At p_z =
         // 0 the offset is (intensity, 0).
-        this.TargetCamPosition = startPos + new Vector3(Mathf.Cos(p_z) * p_x_intensity * num, Mathf.Sin(p_z * 2f) * p_y_intensity * num, 0f);
-        this.TargetCamRot = startRot + new Vector3(Mathf.Cos(p_z) * p_x_intensity * num, Mathf.Sin(p_z * 2f) * p_y_intensity * num, 0f);
+        this.TargetCamPosition = startPos + new Vector3(Mathf.Cos(p_z) * p_x_intensity, Mathf.Sin(p_z * 2f) * p_y_intensity, 0f);
+        this.TargetCamRot = startRot + new Vector3(Mathf.Cos(p_z) * p_x_intensity, Mathf.Sin(p_z * 2f) * p_y_intensity, 0f);
     }
 }

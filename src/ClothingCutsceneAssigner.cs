@@ -158,7 +158,7 @@ public class ClothingCutsceneAssigner : MonoBehaviour
 	/// </summary>
 	public void AssignClothing(int id)
 	{
-		ClothingItem item = new ClothingItem();
+		ClothingItem item;
 
         // -1 marks an empty slot and returns before any database lookup.
         if (id != -1)
@@ -276,8 +276,7 @@ public class ClothingCutsceneAssigner : MonoBehaviour
 	/// </summary>
 	void AssignFace(int id)
 	{
-		FaceItem face = new FaceItem();
-		face = (FaceItem)GetComponent<ClothingInventory>().database.GetItem(id);
+		FaceItem face = (FaceItem)GetComponent<ClothingInventory>().database.GetItem(id);
 		transform.Find("Face").GetComponent<SkinnedMeshRenderer>().material.mainTexture = face.faceTexture;
 	}
 

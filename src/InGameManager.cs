@@ -470,8 +470,6 @@ public class InGameManager : NetworkBehaviour
         PlayerController playerKicked = null;
         int MostVotes = 0;
 
-        List<PlayerController> kickedMultiplePlayers = new List<PlayerController>();
-
         for (int i = 0; i < players.Count; i++)
         {
             if (players[i].kickVotes.Count > MostVotes)

@@ -537,12 +537,9 @@ public class PlayerController : NetworkBehaviour
             speed = Mathf.Lerp(speed, walkSpeed, Time.fixedDeltaTime * acceleration);
         }
 
-        if (true)
-        {
-            Vector3 moveDir = targetVelocity * speed * Time.deltaTime;
-            moveDir.y = rb.velocity.y;
-            rb.velocity = (moveDir);
-        }
+        Vector3 moveDir = targetVelocity * speed * Time.deltaTime;
+        moveDir.y = rb.velocity.y;
+        rb.velocity = moveDir;
     }
 
     private void Rotate()
