@@ -276,8 +276,8 @@ public class AssignIngameClothing : NetworkBehaviour
             Debug.Log("ITEM NULL");
         GameObject o = Instantiate(item.clothingObject, transform.Find("Mesh"));
         SkinnedMeshRenderer smr = o.GetComponent<SkinnedMeshRenderer>();
-        smr.bones = transform.Find("Mesh").transform.Find("Mesh").GetComponent<SkinnedMeshRenderer>().bones;
-        smr.rootBone = transform.Find("Mesh").transform.Find("Root/Hips");
+        smr.bones = transform.Find("Mesh").Find("Mesh").GetComponent<SkinnedMeshRenderer>().bones;
+        smr.rootBone = transform.Find("Mesh").Find("Root/Hips");
         return o;
     }
     [Command]
@@ -492,6 +492,6 @@ public class AssignIngameClothing : NetworkBehaviour
     private void AssignFace(int id)
     {
         FaceItem item = (FaceItem)database.GetItem(id);
-        transform.Find("Mesh").transform.Find("Face").GetComponent<SkinnedMeshRenderer>().material.mainTexture = item.faceTexture;
+        transform.Find("Mesh").Find("Face").GetComponent<SkinnedMeshRenderer>().material.mainTexture = item.faceTexture;
     }
 }

@@ -79,7 +79,7 @@ public class InGameManager : NetworkBehaviour
 
     private void Awake()
     {
-        instance = GetComponent<InGameManager>();
+        instance = this;
     }
 
     private void LateUpdate()
@@ -283,7 +283,7 @@ public class InGameManager : NetworkBehaviour
     {
         for (int i = 0; i < players.Count; i++)
         {
-            InGameManager manager = GameObject.Find("Manager").gameObject.GetComponent<InGameManager>();
+            InGameManager manager = GameObject.Find("Manager").GetComponent<InGameManager>();
             GameObject vote = Instantiate(manager.playerUIButton, manager.voteBody.transform);
             GameObject kill = Instantiate(manager.playerUIButton, manager.killBody.transform);
             GameObject watch = Instantiate(manager.playerUIButton, manager.watchBody.transform);
@@ -317,7 +317,7 @@ public class InGameManager : NetworkBehaviour
     [ClientRpc]
     void RpcAddButtons(NetworkIdentity player, NetworkIdentity _vote, NetworkIdentity _kill, NetworkIdentity _watch, NetworkIdentity _heal, NetworkIdentity _take)
     {
-        InGameManager manager = GameObject.Find("Manager").gameObject.GetComponent<InGameManager>();
+        InGameManager manager = GameObject.Find("Manager").GetComponent<InGameManager>();
 
         _vote.transform.SetParent(manager.voteBody.transform, false);
         _kill.transform.SetParent(manager.killBody.transform, false);

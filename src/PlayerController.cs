@@ -138,7 +138,7 @@ public class PlayerController : NetworkBehaviour
 
         CmdSetGamePlayer(NetworkClient.connection.identity.gameObject.GetComponent<NetworkGamePlayer>());
         CmdSetGameManager(GameObject.Find("Manager").GetComponent<InGameManager>());
-        myPlayer = GetComponent<PlayerController>();
+        myPlayer = this;
     }
 
     void Start()
@@ -207,7 +207,7 @@ public class PlayerController : NetworkBehaviour
     public void CmdSetGamePlayer(NetworkGamePlayer player)
     {
         gamePlayer = player;
-        gamePlayer.player = GetComponent<PlayerController>();
+        gamePlayer.player = this;
     }
 
     public void OnGamePlayerChanged(NetworkGamePlayer oldPlayer, NetworkGamePlayer newPlayer)
@@ -291,8 +291,8 @@ public class PlayerController : NetworkBehaviour
     {
         gameManager = newManager;
 
-        if (!gameManager.players.Contains(GetComponent<PlayerController>()))
-            gameManager.players.Add(GetComponent<PlayerController>());
+        if (!gameManager.players.Contains(this))
+            gameManager.players.Add(this);
         Debug.Log("SetManager");
     }
 
@@ -625,7 +625,7 @@ public class PlayerController : NetworkBehaviour
             return;
         }
         hasVoted = true;
-        player.GetComponent<PlayerController>().kickVotes.Add(GetComponent<PlayerController>());
+        player.kickVotes.Add(this);
     }
 
     [Command]
@@ -636,7 +636,7 @@ public class PlayerController : NetworkBehaviour
             return;
         }
         hasVoted = true;
-        player.GetComponent<PlayerController>().killVotes.Add(GetComponent<PlayerController>());
+        player.killVotes.Add(this);
     }
 
     [Command]
@@ -649,7 +649,7 @@ public class PlayerController : NetworkBehaviour
 
         hasVoted = true;
 
-        player.GetComponent<PlayerController>().isSaved = true;
+        player.isSaved = true;
     }
 
     [Command]
@@ -661,7 +661,7 @@ public class PlayerController : NetworkBehaviour
         }
         hasVoted = true;
 
-        player.GetComponent<PlayerController>().RpcKill();
+        player.RpcKill();
     }
 
 
