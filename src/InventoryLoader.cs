@@ -90,7 +90,7 @@ public class InventoryLoader : MonoBehaviour
 
             // Reparenting under a scaled canvas changes localScale to keep world size, so it is
             // reset to 1 to match the tab's layout.
-            itemdisplay.transform.localScale = new Vector3(1, 1, 1);
+            itemdisplay.transform.localScale = Vector3.one;
             
             itemsDisplayed.Add(itemdisplay, item);
             // The item is declared inside the loop, so each delegate captures the id of its own
@@ -114,7 +114,7 @@ public class InventoryLoader : MonoBehaviour
             shirtButton.transform.Find("Sprite").GetComponent<Image>().sprite = database.GetItem(Data.myLocker.shirtID).sprite;
             // Full white keeps the sprite's own colours, and 0.7 alpha black turns the second copy
             // into a drop shadow. Each slot block below sets both in the same way.
-            shirtButton.transform.Find("Sprite").GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
+            shirtButton.transform.Find("Sprite").GetComponent<Image>().color = Color.white;
             shirtButton.transform.Find("SpriteDropShadow").GetComponent<Image>().sprite = database.GetItem(Data.myLocker.shirtID).sprite;
             shirtButton.transform.Find("SpriteDropShadow").GetComponent<Image>().color = new Color(0f, 0f, 0f, 0.7f);
             shirtButton.transform.GetComponentInChildren<TextMeshProUGUI>().text = database.GetItem(Data.myLocker.shirtID).displayName;
@@ -122,7 +122,7 @@ public class InventoryLoader : MonoBehaviour
         else
         {
             shirtButton.transform.Find("Sprite").GetComponent<Image>().sprite = emptySprite;
-            shirtButton.transform.Find("Sprite").GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
+            shirtButton.transform.Find("Sprite").GetComponent<Image>().color = Color.white;
             shirtButton.transform.Find("SpriteDropShadow").GetComponent<Image>().sprite = emptySprite;
             shirtButton.transform.Find("SpriteDropShadow").GetComponent<Image>().color = new Color(0f, 0f, 0f, 0.7f);
             shirtButton.transform.GetComponentInChildren<TextMeshProUGUI>().text = "None";
@@ -131,7 +131,7 @@ public class InventoryLoader : MonoBehaviour
         if (Data.myLocker.pantsID > -1)
         {
             pantsButton.transform.Find("Sprite").GetComponent<Image>().sprite = database.GetItem(Data.myLocker.pantsID).sprite;
-            pantsButton.transform.Find("Sprite").GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
+            pantsButton.transform.Find("Sprite").GetComponent<Image>().color = Color.white;
             pantsButton.transform.Find("SpriteDropShadow").GetComponent<Image>().sprite = database.GetItem(Data.myLocker.pantsID).sprite;
             pantsButton.transform.Find("SpriteDropShadow").GetComponent<Image>().color = new Color(0f, 0f, 0f, 0.7f);
             pantsButton.transform.GetComponentInChildren<TextMeshProUGUI>().text = database.GetItem(Data.myLocker.pantsID).displayName;
@@ -139,7 +139,7 @@ public class InventoryLoader : MonoBehaviour
         else
         {
             pantsButton.transform.Find("Sprite").GetComponent<Image>().sprite = emptySprite;
-            pantsButton.transform.Find("Sprite").GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
+            pantsButton.transform.Find("Sprite").GetComponent<Image>().color = Color.white;
             pantsButton.transform.Find("SpriteDropShadow").GetComponent<Image>().sprite = emptySprite;
             pantsButton.transform.Find("SpriteDropShadow").GetComponent<Image>().color = new Color(0f, 0f, 0f, 0.7f);
             pantsButton.transform.GetComponentInChildren<TextMeshProUGUI>().text = "None";
@@ -148,7 +148,7 @@ public class InventoryLoader : MonoBehaviour
         if (Data.myLocker.shoeID > -1)
         {
             shoesButton.transform.Find("Sprite").GetComponent<Image>().sprite = database.GetItem(Data.myLocker.shoeID).sprite;
-            shoesButton.transform.Find("Sprite").GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
+            shoesButton.transform.Find("Sprite").GetComponent<Image>().color = Color.white;
             shoesButton.transform.Find("SpriteDropShadow").GetComponent<Image>().sprite = database.GetItem(Data.myLocker.shoeID).sprite;
             shoesButton.transform.Find("SpriteDropShadow").GetComponent<Image>().color = new Color(0f, 0f, 0f, 0.7f);
             shoesButton.transform.GetComponentInChildren<TextMeshProUGUI>().text = database.GetItem(Data.myLocker.shoeID).displayName;
@@ -156,7 +156,7 @@ public class InventoryLoader : MonoBehaviour
         else
         {
             shoesButton.transform.Find("Sprite").GetComponent<Image>().sprite = emptySprite;
-            shoesButton.transform.Find("Sprite").GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
+            shoesButton.transform.Find("Sprite").GetComponent<Image>().color = Color.white;
             shoesButton.transform.Find("SpriteDropShadow").GetComponent<Image>().sprite = emptySprite;
             shoesButton.transform.Find("SpriteDropShadow").GetComponent<Image>().color = new Color(0f, 0f, 0f, 0.7f);
             shoesButton.transform.GetComponentInChildren<TextMeshProUGUI>().text = "None";
@@ -165,7 +165,7 @@ public class InventoryLoader : MonoBehaviour
         if (Data.myLocker.hatID > -1)
         {
             hatButton.transform.Find("Sprite").GetComponent<Image>().sprite = database.GetItem(Data.myLocker.hatID).sprite;
-            hatButton.transform.Find("Sprite").GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
+            hatButton.transform.Find("Sprite").GetComponent<Image>().color = Color.white;
             hatButton.transform.Find("SpriteDropShadow").GetComponent<Image>().sprite = database.GetItem(Data.myLocker.hatID).sprite;
             hatButton.transform.Find("SpriteDropShadow").GetComponent<Image>().color = new Color(0f, 0f, 0f, 0.7f);
             hatButton.transform.GetComponentInChildren<TextMeshProUGUI>().text = database.GetItem(Data.myLocker.hatID).displayName;
@@ -173,7 +173,7 @@ public class InventoryLoader : MonoBehaviour
         else
         {
             hatButton.transform.Find("Sprite").GetComponent<Image>().sprite = emptySprite;
-            hatButton.transform.Find("Sprite").GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
+            hatButton.transform.Find("Sprite").GetComponent<Image>().color = Color.white;
             hatButton.transform.Find("SpriteDropShadow").GetComponent<Image>().sprite = emptySprite;
             hatButton.transform.Find("SpriteDropShadow").GetComponent<Image>().color = new Color(0f, 0f, 0f, 0.7f);
             hatButton.transform.GetComponentInChildren<TextMeshProUGUI>().text = "None";
@@ -182,7 +182,7 @@ public class InventoryLoader : MonoBehaviour
         if (Data.myLocker.facewareID > -1)
         {
             facewareButton.transform.Find("Sprite").GetComponent<Image>().sprite = database.GetItem(Data.myLocker.facewareID).sprite;
-            facewareButton.transform.Find("Sprite").GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
+            facewareButton.transform.Find("Sprite").GetComponent<Image>().color = Color.white;
             facewareButton.transform.Find("SpriteDropShadow").GetComponent<Image>().sprite = database.GetItem(Data.myLocker.facewareID).sprite;
             facewareButton.transform.Find("SpriteDropShadow").GetComponent<Image>().color = new Color(0f, 0f, 0f, 0.7f);
             facewareButton.transform.GetComponentInChildren<TextMeshProUGUI>().text = database.GetItem(Data.myLocker.facewareID).displayName;
@@ -190,7 +190,7 @@ public class InventoryLoader : MonoBehaviour
         else
         {
             facewareButton.transform.Find("Sprite").GetComponent<Image>().sprite = emptySprite;
-            facewareButton.transform.Find("Sprite").GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
+            facewareButton.transform.Find("Sprite").GetComponent<Image>().color = Color.white;
             facewareButton.transform.Find("SpriteDropShadow").GetComponent<Image>().sprite = emptySprite;
             facewareButton.transform.Find("SpriteDropShadow").GetComponent<Image>().color = new Color(0f, 0f, 0f, 0.7f);
             facewareButton.transform.GetComponentInChildren<TextMeshProUGUI>().text = "None";
@@ -199,7 +199,7 @@ public class InventoryLoader : MonoBehaviour
         if (Data.myLocker.faceID > -1)
         {
             faceButton.transform.Find("Sprite").GetComponent<Image>().sprite = database.GetItem(Data.myLocker.faceID).sprite;
-            faceButton.transform.Find("Sprite").GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
+            faceButton.transform.Find("Sprite").GetComponent<Image>().color = Color.white;
             faceButton.transform.Find("SpriteDropShadow").GetComponent<Image>().sprite = database.GetItem(Data.myLocker.faceID).sprite;
             faceButton.transform.Find("SpriteDropShadow").GetComponent<Image>().color = new Color(0f, 0f, 0f, 0.7f);
             faceButton.transform.GetComponentInChildren<TextMeshProUGUI>().text = database.GetItem(Data.myLocker.faceID).displayName;
@@ -207,7 +207,7 @@ public class InventoryLoader : MonoBehaviour
         else
         {
             faceButton.transform.Find("Sprite").GetComponent<Image>().sprite = emptySprite;
-            faceButton.transform.Find("Sprite").GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
+            faceButton.transform.Find("Sprite").GetComponent<Image>().color = Color.white;
             faceButton.transform.Find("SpriteDropShadow").GetComponent<Image>().sprite = emptySprite;
             faceButton.transform.Find("SpriteDropShadow").GetComponent<Image>().color = new Color(0f, 0f, 0f, 0.7f);
             faceButton.transform.GetComponentInChildren<TextMeshProUGUI>().text = "None";
@@ -216,7 +216,7 @@ public class InventoryLoader : MonoBehaviour
         if (Data.myLocker.backblingID > -1)
         {
             backblingButton.transform.Find("Sprite").GetComponent<Image>().sprite = database.GetItem(Data.myLocker.backblingID).sprite;
-            backblingButton.transform.Find("Sprite").GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
+            backblingButton.transform.Find("Sprite").GetComponent<Image>().color = Color.white;
             backblingButton.transform.Find("SpriteDropShadow").GetComponent<Image>().sprite = database.GetItem(Data.myLocker.backblingID).sprite;
             backblingButton.transform.Find("SpriteDropShadow").GetComponent<Image>().color = new Color(0f, 0f, 0f, 0.7f);
             backblingButton.transform.GetComponentInChildren<TextMeshProUGUI>().text = database.GetItem(Data.myLocker.backblingID).displayName;
@@ -224,7 +224,7 @@ public class InventoryLoader : MonoBehaviour
         else
         {
             backblingButton.transform.Find("Sprite").GetComponent<Image>().sprite = emptySprite;
-            backblingButton.transform.Find("Sprite").GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
+            backblingButton.transform.Find("Sprite").GetComponent<Image>().color = Color.white;
             backblingButton.transform.Find("SpriteDropShadow").GetComponent<Image>().sprite = emptySprite;
             backblingButton.transform.Find("SpriteDropShadow").GetComponent<Image>().color = new Color(0f, 0f, 0f, 0.7f);
             backblingButton.transform.GetComponentInChildren<TextMeshProUGUI>().text = "None";
@@ -238,7 +238,7 @@ public class InventoryLoader : MonoBehaviour
             if (pair.Value.id >= 0)
             {
                 pair.Key.transform.Find("Sprite").GetComponent<Image>().sprite = pair.Value.sprite;
-                pair.Key.transform.Find("Sprite").GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
+                pair.Key.transform.Find("Sprite").GetComponent<Image>().color = Color.white;
                 pair.Key.transform.Find("SpriteDropShadow").GetComponent<Image>().sprite = pair.Value.sprite;
                 pair.Key.transform.Find("SpriteDropShadow").GetComponent<Image>().color = new Color(0f, 0f, 0f, 0.7f);
                 pair.Key.transform.GetComponentInChildren<TextMeshProUGUI>().text = pair.Value.displayName;
