@@ -541,7 +541,12 @@ public class InGameManager : NetworkBehaviour
         if (doctor == null || doctor.isDead)
         {
             foreach (PlayerController player in players)
-                if (player.isChoosen) player.RpcKill();
+            {
+                if (player.isChoosen)
+                {
+                    player.RpcKill();
+                }
+            }
             StartCoroutine(StartWizard());
         }
         else
